@@ -1,0 +1,59 @@
+#pragma warning disable 1591
+
+namespace ValdaTor {
+    using System;
+    using System.Diagnostics;
+    using System.Windows;
+    using System.Windows.Automation;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Documents;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media.Animation;
+    using System.Windows.Media.Effects;
+    using System.Windows.Media.Media3D;
+    using System.Windows.Media.TextFormatting;
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+        
+        private bool _contentLoaded;
+        
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.8.1.0")]
+        public void InitializeComponent() {
+            if (_contentLoaded) {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/NorvoZa;component/app.xaml", System.UriKind.Relative);
+            
+            #line 1 "..\..\..\..\App.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+            
+            #line default
+            #line hidden
+        }
+        
+        /// <summary>
+        /// Application Entry Point.
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.STAThreadAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.8.1.0")]
+        public static void Main() {
+            ValdaTor.App app = new ValdaTor.App();
+            app.InitializeComponent();
+            app.Run();
+        }
+    }
+}
+
+#pragma warning restore 1591

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace ValdaTor.Views
+{
+    /// <summary>
+    /// 修改账户界面
+    /// </summary>
+    public partial class ModifyAccountView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML; removing it leaves the control empty and bindings
+        /// with nothing to attach to.
+        /// </summary>
+        public ModifyAccountView()
+        {
+            InitializeComponent();
+        }
+    }
+}
