@@ -1,5 +1,3 @@
-using Aliyun.OSS.Util;
-using QuaroDor.OSS;
 using RenraVex;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
