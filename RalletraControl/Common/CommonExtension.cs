@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Windows.Media;
 
 namespace RalletraControl.Common
 {
@@ -40,6 +42,102 @@ namespace RalletraControl.Common
                 }
                 return builder.ToString();
             }
+        }
+
+        /// <summary>
+        /// 十六进制颜色字符串(#AARRGGBB、#RRGGBB, #可省略, 或颜色名)转颜色, 无法解析为透明
+        /// </summary>
+        public static Color StringToHexStringToColor(this string hex)
+        {
+            if (string.IsNullOrWhiteSpace(hex))
+            {
+                return Colors.Transparent;
+            }
+            var text = hex.Trim();
+            if ((text.Length == 6 || text.Length == 8) && long.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _))
+            {
+                text = "#" + text;
+            }
+            try
+            {
+                return (Color)ColorConverter.ConvertFromString(text);
+            }
+            catch (Exception)
+            {
+                return Colors.Transparent;
+            }
+        }
+
+        /// <summary>
+        /// Unix时间戳(秒; 大于 99999999999 的按毫秒)转距今的时间描述: 刚刚、n分钟前、n小时前、n天前, 30天及以上为日期
+        /// </summary>
+        public static string ToCalculateTime(this long time)
+        {
+            var date = time.UnixTimeToDataTime(time > 99999999999L);
+            var span = DateTime.Now - date;
+            if (span.TotalMinutes < 1)
+            {
+                return "刚刚";
+            }
+            if (span.TotalHours < 1)
+            {
+                return $"{(int)span.TotalMinutes}分钟前";
+            }
+            if (span.TotalDays < 1)
+            {
+                return $"{(int)span.TotalHours}小时前";
+            }
+            if (span.TotalDays < 30)
+            {
+                return $"{(int)span.TotalDays}天前";
+            }
+            return date.ToString("yyyy-MM-dd");
+        }
+
+        /// <summary>
+        /// 四舍五入(中国式, 0.5 远离零), 保留 digits 位小数
+        /// </summary>
+        public static double ChinaRound(this double value, int digits = 0)
+        {
+            return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>
+        /// 手机号等的打码: 索引 [start, end) 的字符换成 *, 如 ("13800138000", 3, 7) 为 138****8000
+        /// </summary>
+        public static string PhoneNumberEncipher(this string text, int start, int end)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            var chars = text.ToCharArray();
+            for (var i = Math.Max(start, 0); i < Math.Min(end, chars.Length); i++)
+            {
+                chars[i] = '*';
+            }
+            return new string(chars);
+        }
+
+        /// <summary>
+        /// "分:秒.毫秒"(也可为 "时:分:秒.毫秒" 或 "秒.毫秒")转时间间隔, 无法解析为 0
+        /// </summary>
+        public static TimeSpan ConvertMinSecMilTimeString(this string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return TimeSpan.Zero;
+            }
+            var seconds = 0.0;
+            foreach (var part in text.Trim().Split(':'))
+            {
+                if (!double.TryParse(part, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+                {
+                    return TimeSpan.Zero;
+                }
+                seconds = seconds * 60 + value;
+            }
+            return TimeSpan.FromMilliseconds(Math.Round(seconds * 1000));
         }
     }
 }

@@ -4,7 +4,6 @@ using ValdaTor;
 using RenraVex;
 using RenraVex.Tables;
 using RaldaVel.Background;
-using RaldaVel.Media;
 using RalletraControl.Common;
 using RalletraControl.Controls;
 using RalletraControl.DataBase;

@@ -2,7 +2,7 @@ using Caliburn.Micro;
 using QuaroDor;
 using RenraVex;
 using Microsoft.Win32;
-using ShaneControl.Common;
+using RalletraControl.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -543,7 +543,7 @@ namespace RalriRel
         /// </summary>
         private void ImageClick(object sender, MouseButtonEventArgs e)
         {
-            var exSender = sender as ShaneControl.Controls.SCImage;
+            var exSender = sender as RalletraControl.Controls.SCImage;
             var selectedInfo = exSender.DataContext as CommentAttachInfo;
 
             if (selectedInfo != null)
@@ -605,7 +605,7 @@ namespace RalriRel
                 // duplicated.
                 if (result?.Data.ReplyList?.Count > 0)
                 {
-                    ShaneControl.Common.EnumerableExtension.AddRange(selectedInfo.ReplyList, result.Data.ReplyList.Where(p => !selectedInfo.ReplyList.Select(sr => sr.ReplyInfo.ReplyId).Contains(p.ReplyId)).Select(p => new CommentReplyInfoEx
+                    RalletraControl.Common.EnumerableExtension.AddRange(selectedInfo.ReplyList, result.Data.ReplyList.Where(p => !selectedInfo.ReplyList.Select(sr => sr.ReplyInfo.ReplyId).Contains(p.ReplyId)).Select(p => new CommentReplyInfoEx
                     {
                         ReplyInfo = p,
                         IsShowReplyOrther = !string.IsNullOrEmpty(p.TouserName)
@@ -656,11 +656,11 @@ namespace RalriRel
             this.ccHeaderContent.SetBinding(ContentControl.ContentTemplateProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemplate") });
             this.ccHeaderContent.SetBinding(ContentControl.ContentTemplateSelectorProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemlateSelector") });
 
-            this.lvExList.SetBinding(ShaneControl.Controls.SCListView.HeaderProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContent") });
-            this.lvExList.SetBinding(ShaneControl.Controls.SCListView.HeaderTemplateProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemplate") });
-            this.lvExList.SetBinding(ShaneControl.Controls.SCListView.HeaderTemplateSelectorProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemlateSelector") });
-            this.lvExList.SetBinding(ShaneControl.Controls.SCListView.BottomShowHorizontalAlignmentProperty, new Binding { Source = this, Path = new PropertyPath("ItemHorizontalAlignment") });
-            this.lvExList.SetBinding(ShaneControl.Controls.SCListView.BootomWidthProperty, new Binding { Source = this, Path = new PropertyPath("ItemWidth") });
+            this.lvExList.SetBinding(RalletraControl.Controls.SCListView.HeaderProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContent") });
+            this.lvExList.SetBinding(RalletraControl.Controls.SCListView.HeaderTemplateProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemplate") });
+            this.lvExList.SetBinding(RalletraControl.Controls.SCListView.HeaderTemplateSelectorProperty, new Binding { Source = this, Path = new PropertyPath("HeaderContentTemlateSelector") });
+            this.lvExList.SetBinding(RalletraControl.Controls.SCListView.BottomShowHorizontalAlignmentProperty, new Binding { Source = this, Path = new PropertyPath("ItemHorizontalAlignment") });
+            this.lvExList.SetBinding(RalletraControl.Controls.SCListView.BootomWidthProperty, new Binding { Source = this, Path = new PropertyPath("ItemWidth") });
             this.lvExList.SetBinding(ItemsControl.ItemsSourceProperty, new Binding { Source = this, Path = new PropertyPath("CommentList") });
 
             this.gdWriteComment.SetBinding(MarginProperty, new Binding { Source = this, Path = new PropertyPath("MaskMargin") });
@@ -728,7 +728,7 @@ namespace RalriRel
             // stays in place.
             if (result?.Data?.Count > 0)
             {
-                ShaneControl.Common.EnumerableExtension.AddRange(this.CommentList, result.Data.Select(p => new CommentItemInfoEx
+                RalletraControl.Common.EnumerableExtension.AddRange(this.CommentList, result.Data.Select(p => new CommentItemInfoEx
                 {
                     CommentInfo = p,
                     CommentDate = p.DateLine.ToCalculateTime(),

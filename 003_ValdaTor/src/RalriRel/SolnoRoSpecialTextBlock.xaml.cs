@@ -1,5 +1,6 @@
+using QuaroDor;
 using RenraVex;
-using ShaneControl.Common;
+using RalletraControl.Common;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

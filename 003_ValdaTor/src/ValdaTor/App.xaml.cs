@@ -1,33 +1,27 @@
 using ValdaTor.ViewModels;
 using RenraVex.Tables;
-using ShaneControl.DataBase;
+using RalletraControl.DataBase;
 using System.Collections.Generic;
 using QuaroDor;
 using System;
 using RaldaVel;
-using RaldaVel.UrlServices;
 using Caliburn.Micro;
 using System.Reflection;
 using RenraVex.Tables;
 using Autofac;
-using RenraVex.Entity;
 using RenraVex;
 
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
-using ShaneControl.Service;
+using RalletraControl.Service;
 using Unosquare.FFME;
-using RaldaVel.Auth;
 using System.Windows;
 using System.Windows.Threading;
-using RaldaVel.ClassServices;
 using ValdaTor.Views;
-using RenraVex.ClassBean;
 using Newtonsoft.Json.Linq;
 using System.Diagnostics;
-using ValdaTor.Views.CommonViews;
 using System.IO;
 
 namespace ValdaTor

@@ -2,7 +2,7 @@ using Caliburn.Micro;
 using QuaroDor;
 using RenraVex;
 using NorvoZa.Models;
-using ShaneControl.Common;
+using RalletraControl.Common;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -386,7 +386,7 @@ namespace NorvoZa.ViewModels
                 // stored, or if the stored one is more than a day old. For example, a like made 25
                 // hours ago allows another.
                 IsCanPraiseRecord = res.Data.IsPraised == 0 || praiseRecordTime == 0 ||
-                                    (DateTime.Now - ShaneControl.Common.CommonExtension.UnixTimeToDataTime(praiseRecordTime, false)).TotalDays > 1;
+                                    (DateTime.Now - RalletraControl.Common.CommonExtension.UnixTimeToDataTime(praiseRecordTime, false)).TotalDays > 1;
             }
         }
     }

@@ -3,7 +3,7 @@ using QuaroDor;
 using ValdaTor;
 using RenraVex;
 using RaldaVel;
-using ShaneControl.Common;
+using RalletraControl.Common;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using ValdaTor;
 using RenraVex;
 using NorvoZa.Models;
 using RaldaVel;
-using ShaneControl.Common;
+using RalletraControl.Common;
 using System;
 using System.Threading.Tasks;
 

@@ -6,7 +6,7 @@ using RaldaVel.UserService;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using DataBase = ShaneControl.DataBase;
+using DataBase = RalletraControl.DataBase;
 
 namespace ValdaTor.ViewModels
 {

@@ -11,7 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DataBase = ShaneControl.DataBase;
+using DataBase = RalletraControl.DataBase;
 
 namespace ValdaTor.ViewModels
 {//主页

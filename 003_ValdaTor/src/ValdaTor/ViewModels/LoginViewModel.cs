@@ -3,7 +3,7 @@ using RenraVex.Tables;
 using RaldaVel.UserService;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using DataBase = ShaneControl.DataBase;
+using DataBase = RalletraControl.DataBase;
 
 namespace ValdaTor.ViewModels
 {

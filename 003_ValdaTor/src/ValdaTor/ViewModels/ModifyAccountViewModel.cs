@@ -8,7 +8,6 @@ namespace ValdaTor.ViewModels
     using RalletraControl.Common;
     using RalletraControl.Controls;
     using RalletraControl.DataBase;
-    using RalletraControl.ViewBase;
     using System;
     using System.Threading.Tasks;
     using System.Windows.Controls;

@@ -8,7 +8,6 @@ namespace ValdaTor.ViewModels
     using QuaroDor;
     using RalletraControl;
     using RalletraControl.Controls;
-    using RalletraControl.ViewBase;
 
     /// <summary>
     /// 修改密码

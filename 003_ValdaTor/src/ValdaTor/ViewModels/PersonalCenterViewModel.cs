@@ -11,7 +11,6 @@ namespace ValdaTor.ViewModels
     using Newtonsoft.Json;
     using RalletraControl;
     using System.Security.Principal;
-    using RalletraControl.ViewBase;
     using RalletraControl.DataBase;
     using QuaroDor;
     using RenraVex.Tables;

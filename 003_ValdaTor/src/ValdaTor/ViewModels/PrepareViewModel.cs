@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using QuaroDor.CommonHelper;
 using RalletraControl.DataBase;
 using System.Linq;
 using System.Windows;

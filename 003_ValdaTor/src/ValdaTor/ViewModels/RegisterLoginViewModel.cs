@@ -1,6 +1,5 @@
 using Caliburn.Micro;
-using QuaroDor.AppInterface.CommonInterface;
-using QuaroDor.CommonHelper;
+using QuaroDor;
 using RenraVex;
 using RenraVex.Tables;
 using RaldaVel;

@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using QuaroDor.CommonHelper;
+using QuaroDor;
 using RenraVex;
 using RaldaVel;
 using RalletraControl.Common;

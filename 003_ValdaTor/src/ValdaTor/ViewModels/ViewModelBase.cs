@@ -3,8 +3,8 @@ using QuaroDor;
 using RenraVex;
 using RenraVex.Tables;
 using RaldaVel;
-using ShaneControl.DataBase;
-using ShaneControl.Service;
+using RalletraControl.DataBase;
+using RalletraControl.Service;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,8 +13,9 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Controls;
+using ValdaTor.ViewModels;
 
-namespace ValdaTor.ViewModels
+namespace ValdaTor
 {
 	/// <summary>
 	/// Base for screens. As a conductor it keeps one active child screen at a time.

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace RalletraControl.Controls
+{
+    /// <summary>
+    /// 按钮
+    /// </summary>
+    public class SCButton : Button
+    {
+    }
+}

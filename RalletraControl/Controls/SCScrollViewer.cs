@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace RalletraControl.Controls
+{
+    /// <summary>
+    /// 滚动视图
+    /// </summary>
+    public class SCScrollViewer : ScrollViewer
+    {
+    }
+}
