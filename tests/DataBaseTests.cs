@@ -51,6 +51,7 @@ namespace NorvoZa.Tests
 
             var active = await db.GetEntityByWhere<AppConfigTable>(p => p.IsActivate && p.IsAutoLogin);
             Assert.Equal(4, active.UserId);
+            Assert.Equal(2, (await db.GetEntityListByWhere<AppConfigTable>(p => p.IsAutoLogin)).Count);
             await db.DropDataBase();
         }
     }

@@ -58,16 +58,18 @@ namespace RalletraControl.DataBase
         }
 
         /// <summary>
-        /// 添加(按主键存在则替换)
+        /// 添加(按主键存在则替换; 自增主键为0的新行插入并取得编号)
         /// </summary>
         public async Task<int> AddEntity<T>(T entity, bool isRunInTransaction = true)
         {
+            var pk = (await DbContext.GetMappingAsync(entity.GetType())).PK;
+            var isNewRow = pk != null && pk.IsAutoInc && Equals(pk.GetValue(entity), 0);
             if (!isRunInTransaction)
             {
-                return await DbContext.InsertOrReplaceAsync(entity);
+                return isNewRow ? await DbContext.InsertAsync(entity) : await DbContext.InsertOrReplaceAsync(entity);
             }
             var count = 0;
-            await DbContext.RunInTransactionAsync(conn => count = conn.InsertOrReplace(entity));
+            await DbContext.RunInTransactionAsync(conn => count = isNewRow ? conn.Insert(entity) : conn.InsertOrReplace(entity));
             return count;
         }
 

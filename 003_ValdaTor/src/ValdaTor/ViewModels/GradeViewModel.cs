@@ -2,7 +2,7 @@ using Caliburn.Micro;
 using QuaroDor;
 using RenraVex;
 using RenraVex.Tables;
-using RaldaVel.UserService;
+using static RaldaVel.UserService;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

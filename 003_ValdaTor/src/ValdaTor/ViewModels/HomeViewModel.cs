@@ -3,7 +3,7 @@ using QuaroDor;
 using RenraVex;
 using RenraVex.Tables;
 using NorvoZa.ViewModels;
-using RaldaVel.UserService;
+using static RaldaVel.UserService;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

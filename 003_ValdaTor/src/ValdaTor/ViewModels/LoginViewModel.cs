@@ -1,6 +1,6 @@
 using RenraVex;
 using RenraVex.Tables;
-using RaldaVel.UserService;
+using static RaldaVel.UserService;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DataBase = RalletraControl.DataBase;
