@@ -1586,5 +1586,13 @@ namespace RalriRel
             #endregion Menu
         }
         #endregion
+
+        /// <summary>
+        /// 切换播放器的视觉状态(Init, Play, Pause, FullScreen, SentenceLoop ...)
+        /// </summary>
+        private void SetStateInfo(string stateName)
+        {
+            VisualStateManager.GoToState(this, stateName, true);
+        }
     }
 }

@@ -287,7 +287,7 @@ namespace NorvoZa.ViewModels
                 // The overlay stays up while the recording is scored.
                 await LoadingOperate(true, "计算分值中...");
 
-                var data = await ReviewManager.ReviewDataResult(ReviewType.OralResultsOfText, AppConfigDataInfo.ReviewEngine, AppConfigDataInfo.UserId.ToString(), CommonHelper.ReplaceAssignFormatString(info.SentenceEnglish), $"{info.RecordPath}.wav");
+                var data = await ReviewManager.ReviewDataResult(ReviewType.Sentence, AppConfigDataInfo.ReviewEngine, AppConfigDataInfo.UserId.ToString(), CommonHelper.ReplaceAssignFormatString(info.SentenceEnglish), $"{info.RecordPath}.wav");
 
                 // A failed or empty review result scores as 0.
                 info.SentenceScore = (int)(data?.ResultInfo?.TotalScore ?? 0);

@@ -137,7 +137,7 @@ namespace NorvoZa.ViewModels
             var dataInfo = await DataHandle(async () =>
               {
                   return await CourseService.ServiceInstance.GetChapterSpeakingRankInfo(AppConfigDataInfo.CourseId, ChapterId);
-              }, isShowMask: true);
+              });
 
             if (dataInfo.Data != null)
             {

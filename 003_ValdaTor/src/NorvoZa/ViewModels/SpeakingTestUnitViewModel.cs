@@ -175,7 +175,7 @@ namespace NorvoZa.ViewModels
               {
                   // Page 1 with size 1000 loads every unit in one request.
                   return await CourseService.ServiceInstance.GetCourseSpeakingUnitList(AppConfigDataInfo.CourseId, 1, 1000);
-              }, isShowMask: true);
+              });
 
             if (vUnitInfo?.Data != null)
             {

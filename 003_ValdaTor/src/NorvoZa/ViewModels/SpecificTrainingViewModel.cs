@@ -1,3 +1,4 @@
+using Caliburn.Micro;
 using ValdaTor;
 using RenraVex;
 using System.Linq;

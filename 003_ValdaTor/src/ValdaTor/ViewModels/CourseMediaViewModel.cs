@@ -524,7 +524,7 @@ namespace ValdaTor.ViewModels
                                     // "01:02.5" becomes "01:02.005" before it is parsed into
                                     // milliseconds.
                                     strArr[1] = strArr[1].PadLeft(3, '0');
-                                    p.SentenceStartTime = string.Join('.', strArr);
+                                    p.SentenceStartTime = string.Join(".", strArr);
                                     p.SentenceStartPoint = string.IsNullOrEmpty(p.SentenceStartTime) ? 0 : p.SentenceStartTime.ConvertMinSecMilTimeString().TotalMilliseconds;
                                 }
                             }

@@ -3,6 +3,7 @@ namespace ValdaTor.ViewModels
     using QuaroDor;
     using RenraVex;
     using RenraVex.Tables;
+    using Caliburn.Micro;
     using RaldaVel;
     using RalletraControl;
     using RalletraControl.Common;

@@ -7,6 +7,7 @@ namespace ValdaTor.ViewModels
 
     using RenraVex;
 
+    using Caliburn.Micro;
     using RaldaVel;
     using Newtonsoft.Json;
     using RalletraControl;
