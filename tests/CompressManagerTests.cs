@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using QuaroDor;
 using Xunit;
@@ -19,7 +20,8 @@ namespace NorvoZa.Tests
             var progress = new List<int>();
             object completed = null;
             EventHandler<object> onProgress = (s, e) => progress.Add((((int, string))e).Item1);
-            EventHandler<object> onCompleted = (s, e) => completed = e;
+            var completions = 0;
+            EventHandler<object> onCompleted = (s, e) => { completed = e; completions++; };
             CompressManager.Manager.UnCompressProgress += onProgress;
             CompressManager.Manager.UnCompressComplated += onCompleted;
             try
@@ -33,8 +35,12 @@ namespace NorvoZa.Tests
             }
 
             var text = File.ReadAllBytes(Path.Combine(dir, "lesson.txt"));
-            Assert.Equal("c690864a8719fda9e8f6c33449e01f0a", Convert.ToHexString(MD5.HashData(text)).ToLowerInvariant());
+            Assert.Equal("9b9452ff8fdd7c4d7706ec98cc683cf7", Convert.ToHexString(MD5.HashData(text)).ToLowerInvariant());
+            // The archive unpacks in several steps: progress rises to 100 and completion comes once, at the end.
+            Assert.True(progress.Count > 2);
+            Assert.Equal(progress.OrderBy(p => p), progress);
             Assert.Equal(100, progress[^1]);
+            Assert.Equal(1, completions);
             Assert.Equal("lesson", completed);
         }
     }

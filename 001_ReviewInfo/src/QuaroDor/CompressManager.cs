@@ -73,7 +73,8 @@ namespace QuaroDor
             if ((e.Item is SevenZipArchiveEntry && (e.Item as SevenZipArchiveEntry).Archive.Entries?.Count() == 1) ||
                  (e.ReaderProgress?.PercentageRead >= 100 && e.ReaderProgress?.PercentageReadExact >= 100))
             {
-                compressFilesSize += e.ReaderProgress.BytesTransferred;
+                // BytesTransferred counts the whole entry so far: a single entry's progress is that count.
+                compressFilesSize = (e.Item as SevenZipArchiveEntry)?.Archive.Entries?.Count() == 1 ? e.ReaderProgress.BytesTransferred : compressFilesSize + e.ReaderProgress.BytesTransferred;
             }
             int result = Convert.ToInt32((compressFilesSize / (double)totalFilesSize) * 100);
             UnCompressProgress?.Invoke(this, (result, unCompressFileName));
