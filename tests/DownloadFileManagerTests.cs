@@ -20,6 +20,14 @@ namespace NorvoZa.Tests
 
         private static DownloadFileManager Manager => DownloadFileManager.Manager;
 
+        /// <summary>The downloaded lesson as the player reads it: decrypted to a copy.</summary>
+        private async Task<byte[]> Played(string id)
+        {
+            var copy = Path.Combine(dir, id + ".played");
+            await QuaroDor.Common.DecryptFile(Path.Combine(dir, id + ".mp3"), copy);
+            return File.ReadAllBytes(copy);
+        }
+
         private BackgroundFileItem Item(string id, string url) => new BackgroundFileItem { FileId = id, DownloadUrl = url, DownloadType = 1, DownloadDirectory = dir };
 
         /// <summary>Queues the item as the download manager view does, and waits for its completion event.</summary>
@@ -53,11 +61,11 @@ namespace NorvoZa.Tests
         [Fact]
         public async Task ADownloadReportsProgressAndCompletesWithTheServersBytes()
         {
-            var url = $"{fx.Url}/media/chapter/10111.wav";
+            var url = $"{fx.Url}/media/chapter/10111.mp3";
             var percents = new List<double>();
             Assert.Equal(100, await Download(Item("10111", url), (s, e) => percents.Add(e.ProgressPercentage)));
 
-            Assert.Equal(await fx.Http.GetByteArrayAsync(url), File.ReadAllBytes(Path.Combine(dir, "10111.mp3")));
+            Assert.Equal(await fx.Http.GetByteArrayAsync(url), await Played("10111"));
             Assert.True(percents.Count > 1 && percents[0] < 100 && percents[^1] == 100);
             Assert.Empty(Manager.DownloadList);
         }
@@ -65,7 +73,7 @@ namespace NorvoZa.Tests
         [Fact]
         public async Task APausedDownloadKeepsWhatArrivedAndContinuesLater()
         {
-            var url = $"{fx.Url}/media/chapter/10112.wav";
+            var url = $"{fx.Url}/media/chapter/10112.mp3";
             var paused = new TaskCompletionSource<long>();
             EventHandler<UpDownProgressEventArgs> pauseFirst = (s, e) => { Manager.PauseDownload("10112"); paused.TrySetResult(e.BytesTransferred); };
             Manager.DownloadProgressChanged += pauseFirst;
@@ -76,12 +84,12 @@ namespace NorvoZa.Tests
             await WaitIdle();
 
             var whole = await fx.Http.GetByteArrayAsync(url);
-            var part = Path.Combine(dir, "10112.mp3.part");
+            var part = Path.Combine(dir, "10112.mp3.download");
             Assert.InRange(new FileInfo(part).Length, arrived, whole.Length - 1);
             Assert.False(File.Exists(Path.Combine(dir, "10112.mp3")));
 
             Assert.Equal(100, await Download(Item("10112", url)));
-            Assert.Equal(whole, File.ReadAllBytes(Path.Combine(dir, "10112.mp3")));
+            Assert.Equal(whole, await Played("10112"));
             Assert.False(File.Exists(part));
         }
 
@@ -97,7 +105,7 @@ namespace NorvoZa.Tests
             Manager.DownloadCompleted += completed;
             try
             {
-                Manager.DownloadList.Add(Item("10121", $"{fx.Url}/media/chapter/10121.wav"));
+                Manager.DownloadList.Add(Item("10121", $"{fx.Url}/media/chapter/10121.mp3"));
                 Manager.PlayDownload("");
                 await reached.Task.WaitAsync(TimeSpan.FromSeconds(30));
                 var deleting = Manager.DeleteDownload("10121");
@@ -119,7 +127,7 @@ namespace NorvoZa.Tests
         [Fact]
         public async Task AMissingFileEndsAsAFailedDownload()
         {
-            Assert.Equal(-1, await Download(Item("99999", $"{fx.Url}/media/chapter/99999.wav")));
+            Assert.Equal(-1, await Download(Item("99999", $"{fx.Url}/media/chapter/99999.mp3")));
             Assert.False(File.Exists(Path.Combine(dir, "99999.mp3")));
             Assert.Empty(Manager.DownloadList);
         }

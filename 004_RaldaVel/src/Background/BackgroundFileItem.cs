@@ -24,14 +24,14 @@ namespace RaldaVel.Background
         public string DownloadDirectory { get; set; }
 
         /// <summary>
-        /// 下载完成后的文件, 如 Audio\42.mp3
+        /// 下载完成后的文件(加密保存, 播放时解密), 如 Audio\42.mp3
         /// </summary>
         internal string FilePath => Path.Combine(DownloadDirectory, FileId + (DownloadType == 1 ? ".mp3" : ".mp4"));
 
         /// <summary>
         /// 已下载的部分, 暂停后继续时从其末尾续传
         /// </summary>
-        internal string PartPath => FilePath + ".part";
+        internal string PartPath => FilePath + ".download";
 
         internal CancellationTokenSource Cancellation { get; set; }
 

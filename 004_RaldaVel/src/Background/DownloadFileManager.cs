@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 namespace RaldaVel.Background
 {
     /// <summary>
-    /// 后台下载管理: 依次下载 DownloadList 中的文件, 进度与完成事件的 sender 为下载项;
+    /// 后台下载管理: 依次下载 DownloadList 中的文件, 完整后加密保存; 进度与完成事件的 sender 为下载项;
     /// 完成时 ProgressPercentage 为 100, 失败为 -1。暂停保留已下载的部分, 再次开始时续传。
     /// </summary>
     public class DownloadFileManager : RalletraService
@@ -199,9 +199,10 @@ namespace RaldaVel.Background
                     return false;
                 }
             }
-            File.Delete(item.FilePath);
-            File.Move(item.PartPath, item.FilePath);
-            return true;
+            // Kept encrypted, as the player decrypts a downloaded lesson before it plays it.
+            await QuaroDor.Common.EncryptFile(item.PartPath, item.FilePath);
+            File.Delete(item.PartPath);
+            return File.Exists(item.FilePath);
         }
     }
 }
