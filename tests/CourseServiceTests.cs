@@ -132,8 +132,9 @@ namespace NorvoZa.Tests
             Assert.Empty((await Course.GetCourseCommentList(10111, 1, 1)).Data);
             Assert.Null((await Course.GetCourseCommentDetailInfo(written.CommentId)).Data);
 
-            var programComment = (await Course.WriteCommentContent(new ProgramCommentContentPara { ProgramId = 10111, CommentContent = "Clear voice" })).Data;
-            Assert.Equal(programComment.CommentId, Assert.Single((await Course.GetProgramCommentList(10111, 1)).Data).CommentId);
+            var programId = (await Course.GetChapterListenInfo(10111)).Data.ProgramId;
+            var programComment = (await Course.WriteCommentContent(new ProgramCommentContentPara { ProgramId = programId, CommentContent = "Clear voice" })).Data;
+            Assert.Equal(programComment.CommentId, Assert.Single((await Course.GetProgramCommentList(programId, 1)).Data).CommentId);
             Assert.Equal("点赞成功", await Course.PointPraiseInfo(1, programComment.CommentId));
             Assert.Equal("已经赞过了", await Course.PointPraiseInfo(1, programComment.CommentId));
             Assert.Equal(1, (await Course.GetChapterListenInfo(10111)).Data.CommentCount);

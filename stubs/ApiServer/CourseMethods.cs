@@ -42,7 +42,7 @@ public partial class Api
         methods["comment_deletecomment"] = (false, DeleteComment);
     }
 
-    static string AudioUrl(Call c, SeedChapter chapter) => $"{c.Base}/media/chapter/{chapter.id}.wav";
+    static string AudioUrl(Call c, SeedChapter chapter) => $"{c.Base}/media/chapter/{chapter.id}.mp3";
     static string CoverUrl(Call c, SeedBook book) => $"{c.Base}/media/cover/{book.id}.bmp";
     User U(int id) => s.Users[id];
 
@@ -95,8 +95,8 @@ public partial class Api
         s.Hits[ch.id] = s.Hits.GetValueOrDefault(ch.id) + 1;
         return Ok(new ChapterDataInfo
         {
-            ChapterTitle = ch.title, AudioPlayUrl = audio, DownloadUrl = audio, Type = 3, ChapterSwitch = 1, ProgramId = ch.id,
-            ProgramName = ch.unit.book.name, ProgramImage = CoverUrl(c, ch.unit.book), CommentCount = s.NewsComments.Count(n => n.CatId == ch.id),
+            ChapterTitle = ch.title, AudioPlayUrl = audio, DownloadUrl = audio, Type = 3, ChapterSwitch = 1, ProgramId = ch.unit.book.id,
+            ProgramName = ch.unit.book.name, ProgramImage = CoverUrl(c, ch.unit.book), CommentCount = s.NewsComments.Count(n => n.CatId == ch.unit.book.id),
             ContentList = ch.sentences.Select(x => new ChapterContentInfo
             {
                 ChapterId = ch.id, SentenceEnglish = x.en, SentenceChinese = x.cn,
@@ -154,7 +154,9 @@ public partial class Api
         return Ok(new SpeakRankDetailInfo
         {
             ChapterTitle = ch.title, PeopleNum = list.Count, UsedTime = best.Count == 0 ? 0 : (long)best.Average(r => r.UsedTime),
-            MyRank = list.FirstOrDefault(x => x.UserId == c.User.Id), RankList = list,
+            // A user without a work of the chapter stands outside every rank.
+            MyRank = list.FirstOrDefault(x => x.UserId == c.User.Id) ?? new SpeakRankUserInfo { UserId = c.User.Id, UserName = c.User.Name, UserIcon = c.User.Icon, Level = c.User.Level, Rank = int.MaxValue },
+            RankList = list,
         });
     }
 

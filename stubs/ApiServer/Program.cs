@@ -47,8 +47,9 @@ app.MapGet("/files/{**path}", (string path) =>
             ? Results.Bytes(bytes, Path.GetExtension(path) switch { ".jpg" => "image/jpeg", ".png" => "image/png", ".mp3" => "audio/mpeg", _ => "application/octet-stream" })
             : Results.NotFound();
 });
-// Range requests are served, so that a paused download continues where it stopped.
-app.MapGet("/media/chapter/{id:int}.wav", (int id) => store.ChapterAudio.TryGetValue(id, out var wav) ? Results.Bytes(wav, "audio/wav", enableRangeProcessing: true) : Results.NotFound());
+// Range requests are served, so that a paused download continues where it stopped. The player asks
+// for lesson audio by .mp3 (it swaps other extensions for .mp3); the bytes are a WAV, which players sniff.
+app.MapGet("/media/chapter/{id:int}.mp3", (int id) => store.ChapterAudio.TryGetValue(id, out var wav) ? Results.Bytes(wav, "audio/wav", enableRangeProcessing: true) : Results.NotFound());
 app.MapGet("/media/cover/{id:int}.bmp", (int id) => store.Books.ContainsKey(id) ? Results.Bytes(Media.Cover(id), "image/bmp") : Results.NotFound());
 // The word pronunciation, as ServiceReqInfo's ENPronunciationUrl / USPronunciationUrl ask for it (type 2: US).
 app.MapGet("/dictvoice", (int type, string audio) => string.IsNullOrWhiteSpace(audio) ? Results.NotFound() : Results.Bytes(Media.WordWav(audio, type == 2), "audio/wav"));

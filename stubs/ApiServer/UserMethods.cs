@@ -114,11 +114,11 @@ public partial class Api
         return Ok(null, "修改成功");
     }
 
-    /// <summary>Binds a phone with a flag-4 code: type 2 changes it and checks the password, otherwise the password is set.</summary>
+    /// <summary>Binds a phone with a flag-4 code: a change (ischange 1) checks the password, a first binding sets it.</summary>
     Reply BindMobile(Call c)
     {
         string mobile = c.S("mobile"), password = c.S("password");
-        var change = c.I("type") == 2;
+        var change = c.I("ischange") == 1;
         if (ByMobile(mobile) is { } owner && owner != c.User) return Fail("50006", "该手机号码已被绑定");
         if (change ? password != c.User.Password : !ValidPassword(password)) return Fail("50005", change ? "密码错误" : "密码长度为6-20位");
         if (!s.UseCode(mobile, "4", c.S("code"))) return Fail("50003", "验证码错误");
