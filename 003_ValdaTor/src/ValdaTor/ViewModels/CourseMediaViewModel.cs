@@ -425,6 +425,7 @@ namespace ValdaTor.ViewModels
             // Starts on the empty template until media information has been loaded.
             MediaTemplateName = "EmptyDataTemplate";
             await base.OnInitialize();
+            await SetMediaInfo();
         }
 
         /// <summary>

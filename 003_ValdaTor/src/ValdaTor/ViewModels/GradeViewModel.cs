@@ -112,7 +112,7 @@ namespace ValdaTor.ViewModels
                     GradeName=p.LevelId < 10 ? "初中" + (p.LevelId == 7 ? "一" : p.LevelId == 8 ? "二" : "三") + "年级" : "高中" + (p.LevelId == 10 ? "一" : p.LevelId == 11 ? "二" : "三") + "年级",
                 }).ToBindableCollection();
 
-                this.CurrentGradeIndex = response.Data.UserLevelInfo?.LevelId??-1;
+                this.CurrentGradeIndex = response.Data.LevelList.FindIndex(p => p.LevelId == (response.Data.UserLevelInfo?.LevelId ?? -1));
 
             }
 

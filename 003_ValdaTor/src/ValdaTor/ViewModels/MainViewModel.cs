@@ -917,6 +917,8 @@ namespace ValdaTor.ViewModels
                         // The shell unsubscribes before the window closes, so it handles no
                         // further messages.
                         this.EventAggregator.Unsubscribe(this);
+                        if (!System.Windows.Application.Current.Windows.OfType<Views.PrepareView>().Any())
+                            await WindowManager.ShowWindowAsync(new PrepareViewModel());
                         CurrentWindow?.Close();
                     }
                     break;
@@ -1153,8 +1155,8 @@ namespace ValdaTor.ViewModels
         {
             string orderId = "";
             var mDataInfo = await DataHandle(async () => await UserService.ServiceInstance.GetUserAlipayInfo(new UserPayInfoPara() { OrderPrice = price, OrderType = type, ProductId = pId }));
-            // An empty orderId is returned when DataHandle yields null.
-            if (mDataInfo != null)
+            // An empty orderId is returned when the order brings no data.
+            if (mDataInfo?.Data != null)
             {
                 orderId = mDataInfo.Data.OrderId;
                 SetPayShowInfo($"{price:C}", 1, mDataInfo.Data.AliPayUrl);

@@ -3,7 +3,9 @@ using RalletraControl.DataBase;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Threading;
 using System.Threading.Tasks;
+using RenraVex;
 
 namespace ValdaTor.ViewModels
 {
@@ -11,7 +13,7 @@ namespace ValdaTor.ViewModels
     /// Host conductor for the login flow: keeps the page stack in Items and owns the shared quit
     /// prompt, notice popup and loading mask that child pages drive through PrepVM.
     /// </summary>
-    public class PrepareViewModel : ViewModelBase
+    public class PrepareViewModel : ViewModelBase, IHandle<MainMessageTran>
     {
         public PrepareViewModel()
         {
@@ -106,6 +108,26 @@ namespace ValdaTor.ViewModels
         {
             var loginView = new LoginViewModel { PrepVM = this };
             await NavigationToView(loginView);
+        }
+
+        /// <summary>
+        /// 登录流程各页的遮罩与文本提示(NotifyInfo, LoadingOperate)
+        /// </summary>
+        public Task HandleAsync(MainMessageTran message, CancellationToken cancellationToken)
+        {
+            switch (message.MessageType)
+            {
+                case MainMessageType.Loading:
+                    IsShowLoadingMask = message.IsLoading;
+                    LoadingText = message.LoadingText;
+                    break;
+                case MainMessageType.TextPrompt:
+                    IsNotifyPrompt = false;
+                    IsNotifyPrompt = message.IsShowTextPrompt;
+                    PromptText = message.PromptText;
+                    break;
+            }
+            return Task.CompletedTask;
         }
 
         /// <summary>
