@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace Caliburn.Micro
@@ -60,24 +61,71 @@ namespace Caliburn.Micro
     }
 
     /// <summary>
-    /// Binds a view to its model: DataContext, <see cref="IViewAware.AttachView"/>, and every
-    /// ContentControl of the view named after a property of the model, which shows that property's
-    /// value through the value's own view and follows PropertyChanged.
+    /// Binds a view to its model: DataContext, the target of its action messages,
+    /// <see cref="IViewAware.AttachView"/>, every ContentControl of the view named after a property
+    /// of the model, which shows that property's value through the value's own view and follows
+    /// PropertyChanged, and the naming conventions of the other named elements.
     /// </summary>
     internal static class ViewModelBinder
     {
         private static readonly ConditionalWeakTable<FrameworkElement, NamedHosts> Bound =
             new ConditionalWeakTable<FrameworkElement, NamedHosts>();
+        private static readonly ConditionalWeakTable<FrameworkElement, object> Conventional =
+            new ConditionalWeakTable<FrameworkElement, object>();
 
         public static void Bind(object model, UIElement view)
         {
             if (view is FrameworkElement element)
             {
                 element.DataContext = model;
+                element.SetValue(Message.TargetProperty, model);
                 BindNamedHosts(model, element);
+                if (!Conventional.TryGetValue(element, out _))
+                {
+                    Conventional.Add(element, model);
+                    ApplyConventions(model.GetType(), element);
+                }
             }
             if (model is IViewAware aware)
                 aware.AttachView(view);
+        }
+
+        /// <summary>
+        /// A button named after a public method without parameters calls it on Click. An element
+        /// named after a property, unless that property of the element is bound already: TextBox →
+        /// Text (two-way, on every change), TextBlock → Text, ToggleButton → IsChecked, Image →
+        /// Source, ItemsControl → ItemsSource; any other element but a host named after a bool
+        /// property → Visibility.
+        /// </summary>
+        private static void ApplyConventions(Type modelType, FrameworkElement view)
+        {
+            foreach (var method in modelType.GetMethods(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!method.IsSpecialName && method.GetParameters().Length == 0 && view.FindName(method.Name) is ButtonBase button)
+                    Message.Hook(button, "Click", method.Name, null);
+            }
+            foreach (var property in modelType.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || property.GetIndexParameters().Length > 0 || !(view.FindName(property.Name) is FrameworkElement element))
+                    continue;
+                var target = element is TextBox ? TextBox.TextProperty
+                    : element is TextBlock ? TextBlock.TextProperty
+                    : element is ToggleButton ? ToggleButton.IsCheckedProperty
+                    : element is Image ? Image.SourceProperty
+                    : element is ItemsControl ? ItemsControl.ItemsSourceProperty
+                    : element is ContentControl host && IsPlainHost(host) ? null
+                    : property.PropertyType == typeof(bool) ? UIElement.VisibilityProperty
+                    : null;
+                if (target == null || BindingOperations.GetBindingBase(element, target) != null)
+                    continue;
+                var twoWay = (target == TextBox.TextProperty || target == ToggleButton.IsCheckedProperty) && property.GetSetMethod() != null;
+                element.SetBinding(target, new Binding(property.Name)
+                {
+                    Mode = twoWay ? BindingMode.TwoWay : BindingMode.OneWay,
+                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
+                    Converter = target == UIElement.VisibilityProperty ? new BooleanToVisibilityConverter() : null,
+                });
+            }
         }
 
         private static void BindNamedHosts(object model, FrameworkElement view)
