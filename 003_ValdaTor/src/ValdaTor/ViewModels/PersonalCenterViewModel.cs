@@ -257,6 +257,16 @@ namespace ValdaTor.ViewModels
         }
 
         /// <summary>
+        /// 开通VIP
+        /// </summary>
+        /// <returns></returns>
+        public async Task OpenVIPPrompt()
+        {
+            // PayType 4 is the VIP purchase; the main window shows its notice and loads the tiers.
+            await this.EventAggregator.PublishOnUIThreadAsync(new MainMessageTran() { MessageType = MainMessageType.VIPPrompt, PayInfo = new PayContentInfo() { PayType = 4 } });
+        }
+
+        /// <summary>
         /// 修改年级
         /// </summary>
         public void ModifyGrade()
