@@ -572,6 +572,12 @@ namespace ValdaTor.ViewModels
             CancelVIP();
             IsShowVIPPayPrompt = true;
             await LoadVIPPayConditionList();
+            // The first tier is priced at once, as the PayPrompt case prices its default.
+            if (PayInfo?.PriceList?.Count > 0)
+            {
+                PayInfo.SelectedTypeIndex = 0;
+                SelectedTypeInfo();
+            }
         }
 
         #endregion
@@ -1134,11 +1140,11 @@ namespace ValdaTor.ViewModels
         public async Task<string> WeixinPayOp(int pId, double price, int type, bool isVipPage = false)
         {
             var mDataInfo = await UserService.ServiceInstance.GetUserWeixinPayQrCode(type, pId, AppConfigDataInfo.UserId, true);
-            if (CheckIsHandleData(mDataInfo))
+            if (CheckIsHandleData(mDataInfo) && mDataInfo.Data != null)
             {
                 SetPayShowInfo($"{price:C}", 2, mDataInfo.Data.PayQrCodeUrl);
-                // An empty string is returned when the reply fails CheckIsHandleData, which leaves
-                // orderId empty for polling.
+                // An empty string is returned when the reply fails CheckIsHandleData or brings no
+                // data, which leaves orderId empty for polling.
                 return mDataInfo?.Data.OrderId;
             }
             return "";
