@@ -328,6 +328,15 @@ namespace ValdaTor.ViewModels
                 if (!string.IsNullOrEmpty(resImg))
                 {
                     this.NotifyInfo("更换头像成功");
+                    // The local user row and the in-memory copy keep the new image, so a reopened
+                    // personal centre and the next start show it.
+                    var userInfo = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == AppConfigDataInfo.UserId);
+                    if (userInfo != null)
+                    {
+                        userInfo.UserHeadImage = resImg;
+                        await AppDBContext.Instance.UpdateEntity(userInfo);
+                    }
+                    AppConfigDataInfo.UserHeadImage = resImg;
                     // The value is set to null first so the binding sees a change even though the
                     // remote path stays the same, forcing the image to reload.
                     this.UserHeadImage = null;
