@@ -215,6 +215,8 @@ namespace ValdaTor
 					return selector.SelectedIndex;
 				return null;
 			});
+			// The 0-based index of the topic clicked in a test result, whose TopicNo counts from 1.
+			MessageBinder.SpecialValues.Add("$topicindex", c => new SolnoroBaseEventArgs { IntValue = ((c.Source.DataContext as TestingTopicResultInfo)?.TopicNo ?? 0) - 1 });
 		}
 
 
