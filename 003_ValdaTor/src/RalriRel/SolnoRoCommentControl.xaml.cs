@@ -485,6 +485,7 @@ namespace RalriRel
 
                 this.cmtTitle.Text = "回复评论";
                 this.txtCmtContent.Placeholder = "回复" + selectedInfo.CommentInfo.NickName;
+                selectedInfo.SelectedReplyInfo = null;
                 this.replyItem = selectedInfo;
                 this.gdWriteComment.Visibility = Visibility.Visible;
             }

@@ -7,6 +7,7 @@ namespace RenraVex
     /// <summary>
     /// 测试题目(作答状态随题目一起缓存)
     /// </summary>
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.OptOut)]
     public class TestingTopicInfo : PropertyChangedBase
     {
         private int topicId;

@@ -153,9 +153,9 @@ namespace NorvoZa.ViewModels
         /// </summary>
         public async Task QuitSave()
         {
-            // Adds the seconds since this page opened to the time restored from storage; dtCurrent
-            // is never reset, so each further call adds the whole span again.
+            // Adds the seconds since the last addition to the time restored from storage.
             uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+            dtCurrent = DateTime.Now;
             await SaveContentInfo(uTime, saveTopicName + "_UseTime");
             await SaveContentInfo(TopicInfoList,saveTopicName);
             await BackPageOperate();
@@ -239,6 +239,7 @@ namespace NorvoZa.ViewModels
             if (TopicInfoList.Count(p => !p.IsFinishTopic) > 0)
             {
                 uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+                dtCurrent = DateTime.Now;
                 await LoadingOperate(true, "计算中...",true);
                 // Earlier logs that failed to send stay in storage and go out together with this
                 // one; the stored list is cleared only after the server accepts them.

@@ -115,7 +115,7 @@ namespace NorvoZa.ViewModels
 
         public async Task HandleAsync(TestingDataInfoTran message, CancellationToken cancellationToken)
         {
-            if (message?.IsNextTesting ?? false)
+            if ((message?.IsNextTesting ?? false) && (Parent as IHaveActiveItem)?.ActiveItem == this)
             {
                 int index = UnitList.FindIndex(p => p.UnitId == message.UnitId);
                 if (index > -1)

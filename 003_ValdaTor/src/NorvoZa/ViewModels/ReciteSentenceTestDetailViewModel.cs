@@ -101,6 +101,7 @@ namespace NorvoZa.ViewModels
             // Elapsed time is added before saving so that reopening the chapter resumes the
             // running total instead of restarting it.
             uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+            dtCurrent = DateTime.Now;
             await SaveContentInfo(uTime, saveTopicName + "_UseTime");
             await SaveContentInfo(TopicInfoList, saveTopicName);
             await BackPageOperate();
@@ -177,6 +178,7 @@ namespace NorvoZa.ViewModels
             if (TopicInfoList.Count(p => !p.IsFinishTopic) > 0)
             {
                 uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+                dtCurrent = DateTime.Now;
                 await LoadingOperate(true, "计算中...", true);
 
                 // Logs from earlier failed uploads stay in storage and are sent again together

@@ -67,7 +67,7 @@ namespace NorvoZa.ViewModels
 
         public async Task HandleAsync(TestingDataInfoTran message, CancellationToken cancellationToken)
         {
-            if (message?.IsNextTesting == true)
+            if (message?.IsNextTesting == true && (Parent as IHaveActiveItem)?.ActiveItem == this)
             {
                 var unitIndex = UnitList.FindIndex(p => p.UnitId == message.UnitId);
                 if (unitIndex > -1)

@@ -806,6 +806,7 @@ namespace ValdaTor.ViewModels
                     {
                         dItem.DownloadStatus = 4;
                         await UserDBContext.Instance.UpdateEntity(dItem);
+                        (((ActiveItem as HomeViewModel)?.ActiveItem ?? ActiveItem) as ViewModelBase)?.DownloadCompleted(item, e);
                         return;
                     }
                     //2、更改状态
