@@ -1,6 +1,7 @@
 // Stand-in for NAudio.Lame's LameMP3FileWriter (the package is not served here): the two
-// constructors QuaroDor calls, encoding 16-bit PCM to MP3 through the system's libmp3lame
-// (Debian package libmp3lame0) by P/Invoke.
+// constructors QuaroDor calls, encoding 16-bit PCM to MP3 through the system's LAME library,
+// looked up at first use: libmp3lame.dll beside the program on Windows, elsewhere Debian's
+// libmp3lame.so.0 (package libmp3lame0).
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -10,17 +11,34 @@ namespace NAudio.Lame
 {
     public class LameMP3FileWriter : Stream
     {
-        private const string Lib = "libmp3lame.so.0";
-        [DllImport(Lib)] private static extern IntPtr lame_init();
-        [DllImport(Lib)] private static extern int lame_set_in_samplerate(IntPtr gfp, int rate);
-        [DllImport(Lib)] private static extern int lame_set_num_channels(IntPtr gfp, int channels);
-        [DllImport(Lib)] private static extern int lame_set_brate(IntPtr gfp, int kbps);
-        [DllImport(Lib)] private static extern int lame_set_mode(IntPtr gfp, int mode);
-        [DllImport(Lib)] private static extern int lame_init_params(IntPtr gfp);
-        [DllImport(Lib)] private static extern int lame_encode_buffer(IntPtr gfp, short[] left, short[] right, int samples, byte[] mp3buf, int size);
-        [DllImport(Lib)] private static extern int lame_encode_buffer_interleaved(IntPtr gfp, short[] pcm, int samples, byte[] mp3buf, int size);
-        [DllImport(Lib)] private static extern int lame_encode_flush(IntPtr gfp, byte[] mp3buf, int size);
-        [DllImport(Lib)] private static extern int lame_close(IntPtr gfp);
+        private static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+        private static readonly IntPtr Lib = OnWindows ? LoadLibrary("libmp3lame.dll") : dlopen("libmp3lame.so.0", 2);
+
+        [DllImport("kernel32", CharSet = CharSet.Unicode)] private static extern IntPtr LoadLibrary(string name);
+        [DllImport("kernel32")] private static extern IntPtr GetProcAddress(IntPtr module, string name);
+        [DllImport("libdl.so.2")] private static extern IntPtr dlopen(string name, int flags);
+        [DllImport("libdl.so.2")] private static extern IntPtr dlsym(IntPtr handle, string name);
+
+        private static T Function<T>(string name) where T : Delegate =>
+            Marshal.GetDelegateForFunctionPointer<T>(OnWindows ? GetProcAddress(Lib, name) : dlsym(Lib, name));
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate IntPtr Init();
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate int Call(IntPtr gfp);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate int SetInt(IntPtr gfp, int value);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate int Encode(IntPtr gfp, short[] left, short[] right, int samples, byte[] mp3buf, int size);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate int EncodeInterleaved(IntPtr gfp, short[] pcm, int samples, byte[] mp3buf, int size);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] private delegate int EncodeFlush(IntPtr gfp, byte[] mp3buf, int size);
+
+        private static readonly Init lame_init = Function<Init>("lame_init");
+        private static readonly SetInt lame_set_in_samplerate = Function<SetInt>("lame_set_in_samplerate");
+        private static readonly SetInt lame_set_num_channels = Function<SetInt>("lame_set_num_channels");
+        private static readonly SetInt lame_set_brate = Function<SetInt>("lame_set_brate");
+        private static readonly SetInt lame_set_mode = Function<SetInt>("lame_set_mode");
+        private static readonly Call lame_init_params = Function<Call>("lame_init_params");
+        private static readonly Encode lame_encode_buffer = Function<Encode>("lame_encode_buffer");
+        private static readonly EncodeInterleaved lame_encode_buffer_interleaved = Function<EncodeInterleaved>("lame_encode_buffer_interleaved");
+        private static readonly EncodeFlush lame_encode_flush = Function<EncodeFlush>("lame_encode_flush");
+        private static readonly Call lame_close = Function<Call>("lame_close");
 
         private readonly Stream output;
         private readonly bool ownsOutput;

@@ -52,6 +52,7 @@ namespace Unosquare.FFME
                 Interval = TimeSpan.FromMilliseconds(100),
             };
             positionTimer.Tick += (s, e) => ReportPosition();
+            Unloaded += (s, e) => ApplyUnloadedBehavior();
         }
 
         public event EventHandler<MediaOpeningEventArgs> MediaOpening;
@@ -71,8 +72,8 @@ namespace Unosquare.FFME
         /// <summary>Set from XAML; the hosted WPF player is always driven manually.</summary>
         public MediaPlaybackState LoadedBehavior { get; set; } = MediaPlaybackState.Manual;
 
-        /// <summary>Set from XAML; the hosted WPF player is always driven manually.</summary>
-        public MediaPlaybackState UnloadedBehavior { get; set; } = MediaPlaybackState.Manual;
+        /// <summary>What the player does when the control is unloaded; FFME's default closes the media.</summary>
+        public MediaPlaybackState UnloadedBehavior { get; set; } = MediaPlaybackState.Close;
 
         public MediaPlaybackState MediaState
         {
@@ -208,6 +209,25 @@ namespace Unosquare.FFME
         public void Dispose()
         {
             CloseMedia();
+        }
+
+        private void ApplyUnloadedBehavior()
+        {
+            switch (UnloadedBehavior)
+            {
+                case MediaPlaybackState.Close:
+                    CloseMedia();
+                    break;
+                case MediaPlaybackState.Play:
+                    Play();
+                    break;
+                case MediaPlaybackState.Pause:
+                    Pause();
+                    break;
+                case MediaPlaybackState.Stop:
+                    Stop();
+                    break;
+            }
         }
 
         private Task<bool> OpenMedia(Uri uri)
