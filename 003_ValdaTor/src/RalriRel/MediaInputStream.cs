@@ -12,7 +12,7 @@ namespace RalriRel
         private readonly Stream stream;
 
         public MediaInputStream(string path)
-            : this(File.OpenRead(path), path)
+            : this(new MemoryStream(File.ReadAllBytes(path)), path)
         {
         }
 

@@ -469,14 +469,17 @@ namespace NorvoZa.ViewModels
 
         /// <summary>
         /// Leaving the page fully closes the player and clears the source, rather than only
-        /// pausing.
+        /// pausing, and keeps the time spent unless the work was made.
         /// </summary>
-        protected override Task BackPageOperate()
+        protected override async Task BackPageOperate()
         {
             //停止播放
             CloseAudio(true);
 
-            return base.BackPageOperate();
+            if (isSaveTime)
+                await SaveContentInfo(usedTime + (int)(DateTime.Now - cTime).TotalSeconds, $"SpokenTime{BookId}{UnitId}{ChapterId}");
+
+            await base.BackPageOperate();
         }
 
         /// <summary>

@@ -363,8 +363,8 @@ namespace ValdaTor
 		public async Task<byte[]> GetAndSaveWordPronounce(string word, bool isUS)
 		{
 			// Cache files are named by the MD5 of the word, which avoids characters not allowed in
-			// file names.
-			var fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SoundCache", Common.MD5EncryptString(word));
+			// file names, and by the accent.
+			var fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SoundCache", Common.MD5EncryptString(word) + (isUS ? "_us" : "_en"));
 			if (!File.Exists(fileName))
 			{
 				// Offline with nothing cached returns null.
