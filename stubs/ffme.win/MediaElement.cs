@@ -32,6 +32,7 @@ namespace Unosquare.FFME
         private TimeSpan lastPosition;
         private bool ended;
         private string tempFile;
+        private Uri closedByUnload;
 
         public MediaElement()
         {
@@ -53,6 +54,7 @@ namespace Unosquare.FFME
             };
             positionTimer.Tick += (s, e) => ReportPosition();
             Unloaded += (s, e) => ApplyUnloadedBehavior();
+            Loaded += (s, e) => ReopenClosedByUnload();
         }
 
         public event EventHandler<MediaOpeningEventArgs> MediaOpening;
@@ -72,7 +74,7 @@ namespace Unosquare.FFME
         /// <summary>Set from XAML; the hosted WPF player is always driven manually.</summary>
         public MediaPlaybackState LoadedBehavior { get; set; } = MediaPlaybackState.Manual;
 
-        /// <summary>What the player does when the control is unloaded; FFME's default closes the media.</summary>
+        /// <summary>What the player does when the control is unloaded; FFME's default closes the media (here opened again, stopped, when the control is loaded again).</summary>
         public MediaPlaybackState UnloadedBehavior { get; set; } = MediaPlaybackState.Close;
 
         public MediaPlaybackState MediaState
@@ -216,7 +218,14 @@ namespace Unosquare.FFME
             switch (UnloadedBehavior)
             {
                 case MediaPlaybackState.Close:
+                    // The media is closed, and opened again when the control is shown again (a page
+                    // that is navigated back to keeps its source), so its file stays.
+                    var source = player.Source;
+                    var file = tempFile;
+                    tempFile = null;
                     CloseMedia();
+                    tempFile = file;
+                    closedByUnload = source;
                     break;
                 case MediaPlaybackState.Play:
                     Play();
@@ -228,6 +237,14 @@ namespace Unosquare.FFME
                     Stop();
                     break;
             }
+        }
+
+        private void ReopenClosedByUnload()
+        {
+            var source = closedByUnload;
+            closedByUnload = null;
+            if (source != null && mediaState == MediaPlaybackState.Close)
+                OpenMedia(source);
         }
 
         private Task<bool> OpenMedia(Uri uri)
@@ -299,6 +316,7 @@ namespace Unosquare.FFME
         {
             var pending = opening;
             opening = null;
+            closedByUnload = null;
             positionTimer.Stop();
             ended = false;
             lastPosition = TimeSpan.Zero;
