@@ -215,28 +215,17 @@ namespace Unosquare.FFME
 
         private void ApplyUnloadedBehavior()
         {
-            switch (UnloadedBehavior)
-            {
-                case MediaPlaybackState.Close:
-                    // The media is closed, and opened again when the control is shown again (a page
-                    // that is navigated back to keeps its source), so its file stays.
-                    var source = player.Source;
-                    var file = tempFile;
-                    tempFile = null;
-                    CloseMedia();
-                    tempFile = file;
-                    closedByUnload = source;
-                    break;
-                case MediaPlaybackState.Play:
-                    Play();
-                    break;
-                case MediaPlaybackState.Pause:
-                    Pause();
-                    break;
-                case MediaPlaybackState.Stop:
-                    Stop();
-                    break;
-            }
+            // The players here set Manual or keep the default Close.
+            if (UnloadedBehavior != MediaPlaybackState.Close)
+                return;
+            // The media is closed, and opened again when the control is shown again (a page that is
+            // navigated back to keeps its source), so its file stays.
+            var source = player.Source;
+            var file = tempFile;
+            tempFile = null;
+            CloseMedia();
+            tempFile = file;
+            closedByUnload = source;
         }
 
         private void ReopenClosedByUnload()
