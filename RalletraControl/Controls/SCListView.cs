@@ -7,7 +7,7 @@ using System.Windows.Media;
 namespace RalletraControl.Controls
 {
     /// <summary>
-    /// 列表: 列表项上方可显示头部内容, 下方显示加载状态; 滚动到底部时请求加载更多(DataLoading)
+    /// 列表: 列表项上方可显示头部内容, 下方显示加载状态; 滚动到底部或列表未填满时请求加载更多(DataLoading)
     /// </summary>
     public class SCListView : ListView
     {
@@ -44,7 +44,7 @@ namespace RalletraControl.Controls
         }
 
         /// <summary>
-        /// 滚动到底部, 需要加载更多数据
+        /// 滚动到底部或列表未填满, 需要加载更多数据
         /// </summary>
         public event EventHandler DataLoading;
 
@@ -138,8 +138,10 @@ namespace RalletraControl.Controls
 
         private void ScrollViewerScrollChanged(object sender, ScrollChangedEventArgs e)
         {
+            // At the bottom, or holding items that don't fill the list (nothing to scroll); an empty
+            // list asks nothing, its first page is loaded by its owner.
             var viewer = (ScrollViewer)sender;
-            if (viewer.ScrollableHeight > 0 && viewer.VerticalOffset >= viewer.ScrollableHeight - 1
+            if (HasItems && viewer.VerticalOffset >= viewer.ScrollableHeight - 1
                 && IsLoadingFinished && !IsAllLoaded)
             {
                 DataLoading?.Invoke(this, EventArgs.Empty);
