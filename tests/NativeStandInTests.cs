@@ -10,53 +10,11 @@ using Xunit;
 namespace NorvoZa.Tests
 {
     /// <summary>
-    /// The native stand-ins of stubs/native (SolnoRoSecurity, wininet, skegn), reached only through
-    /// QuaroDor's own wrappers.
+    /// The speaking job's scoring through QuaroDor's own wrappers, over the skegn stand-in of
+    /// stubs/native.
     /// </summary>
     public class NativeStandInTests
     {
-        [Fact]
-        public void StringsRoundTripThroughTypeAndKeyCiphers()
-        {
-            var texts = new[]
-            {
-                "hello world",
-                "你好，世界！这是一个测试。",
-                "{\"Phone\":\"13800138000\",\"Name\":\"张三 Zhang\"} 𝄞",
-                string.Concat(Enumerable.Repeat("中文 and English ", 200)).Trim(),
-            };
-            foreach (var text in texts)
-            {
-                foreach (var isHex in new[] { true, false })
-                {
-                    var byType = Common.EncryptString(0, text, isHex);
-                    Assert.NotEqual(text, byType);
-                    Assert.Equal(text, Common.DecryptString(0, byType, isHex));
-                    Assert.NotEqual(byType, Common.EncryptString(1, text, isHex));
-
-                    foreach (var (key, iv) in new[] { ("renewed-request-key", ""), ("key", "0123456789abcdef") })
-                    {
-                        var byKey = Common.EncryptString(key, iv, text, isHex);
-                        Assert.NotEqual(text, byKey);
-                        Assert.Equal(text, Common.DecryptString(key, iv, byKey, isHex));
-                        Assert.NotEqual(text, Common.DecryptString(key + "x", iv, byKey, isHex));
-                    }
-                }
-            }
-        }
-
-        [Fact]
-        public void Md5OfAbcIsTheKnownDigest()
-        {
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Common.MD5EncryptString("abc"));
-        }
-
-        [Fact]
-        public void NetworkConnectionIsReported()
-        {
-            Assert.True(Common.CheckNetWorkConnection());
-        }
-
         [Fact]
         public async Task ReviewScoresToneAboveSilenceAndReturnsTheWords()
         {

@@ -10,17 +10,15 @@ namespace Caliburn.Micro
 {
     /// <summary>
     /// Starts the framework: a subclass's constructor calls <see cref="Initialize"/>, which runs
-    /// <see cref="Configure"/>, routes <see cref="IoC"/> to the overridable container methods and,
-    /// with an application, hooks its Startup and DispatcherUnhandledException events.
+    /// <see cref="Configure"/>, routes <see cref="IoC"/> to the subclass's container methods and
+    /// hooks the application's Startup and DispatcherUnhandledException events.
     /// </summary>
     public abstract class BootstrapperBase
     {
-        private readonly bool useApplication;
         private bool isInitialized;
 
         protected BootstrapperBase(bool useApplication = true)
         {
-            this.useApplication = useApplication;
         }
 
         public void Initialize()
@@ -29,19 +27,16 @@ namespace Caliburn.Micro
                 return;
             isInitialized = true;
 
-            var application = useApplication ? Application.Current : null;
-            PlatformProvider.Current = new WpfPlatformProvider(application?.Dispatcher ?? Dispatcher.CurrentDispatcher);
+            var application = Application.Current;
+            PlatformProvider.Current = new WpfPlatformProvider(application.Dispatcher);
             AssemblySource.AddIfMissing(GetType().Assembly);
 
             IoC.GetInstance = GetInstance;
             IoC.GetAllInstances = GetAllInstances;
             IoC.BuildUp = BuildUp;
 
-            if (application != null)
-            {
-                application.Startup += OnStartup;
-                application.DispatcherUnhandledException += OnUnhandledException;
-            }
+            application.Startup += OnStartup;
+            application.DispatcherUnhandledException += OnUnhandledException;
 
             Configure();
         }
@@ -50,15 +45,9 @@ namespace Caliburn.Micro
         {
         }
 
-        protected virtual object GetInstance(Type service, string key)
-        {
-            return Activator.CreateInstance(service);
-        }
+        protected abstract object GetInstance(Type service, string key);
 
-        protected virtual IEnumerable<object> GetAllInstances(Type service)
-        {
-            return new[] { Activator.CreateInstance(service) };
-        }
+        protected abstract IEnumerable<object> GetAllInstances(Type service);
 
         protected virtual void BuildUp(object instance)
         {

@@ -2,8 +2,6 @@
 // action messages it hooks. Written from NorvoZa's views; not the real library's code.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -11,9 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Data;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://www.caliburnproject.org", "Caliburn.Micro")]
@@ -21,13 +16,11 @@ using System.Windows.Markup;
 namespace Caliburn.Micro
 {
     /// <summary>
-    /// <c>cal:Message.Attach="[Event E] = [Action M(args)]; ..."</c>, or the short form <c>M(args)</c>
-    /// on the element's default event (Click for a button, MouseLeftButtonUp otherwise). E may be a
-    /// routed or a plain CLR event. M is looked up by name and argument count on the model of the
-    /// nearest enclosing view that <see cref="ViewModelBinder"/> bound, so an action inside an item
-    /// template reaches the page's view model; a returned Task is awaited. Arguments: $dataContext,
-    /// $eventArgs, $source, the names in <see cref="MessageBinder.SpecialValues"/>, and literals
-    /// ('text', numbers, true/false), converted to the parameter types.
+    /// <c>cal:Message.Attach="[Event E] = [Action M(args)]; ..."</c>. E may be a routed or a plain
+    /// CLR event. M is looked up by name and argument count on the model of the nearest enclosing
+    /// view that <see cref="ViewModelBinder"/> bound, so an action inside an item template reaches
+    /// the page's view model; a returned Task is awaited. Arguments: $dataContext, $eventArgs, the
+    /// names in <see cref="MessageBinder.SpecialValues"/>, and 'text' literals.
     /// </summary>
     public static class Message
     {
@@ -43,7 +36,6 @@ namespace Caliburn.Micro
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         private static readonly Regex LongForm = new Regex(@"^\[\s*Event\s+(\w+)\s*\]\s*=\s*\[\s*Action\s+(\w+)\s*(?:\((.*)\))?\s*\]$", RegexOptions.Singleline);
-        private static readonly Regex ShortForm = new Regex(@"^(\w+)\s*(?:\((.*)\))?$", RegexOptions.Singleline);
 
         public static string GetAttach(DependencyObject d) => (string)d.GetValue(AttachProperty);
 
@@ -59,15 +51,9 @@ namespace Caliburn.Micro
                 if (message.Length == 0)
                     continue;
                 var match = LongForm.Match(message);
-                if (match.Success)
-                {
-                    Hook(element, match.Groups[1].Value, match.Groups[2].Value, match.Groups[3].Value);
-                    continue;
-                }
-                match = ShortForm.Match(message);
                 if (!match.Success)
                     throw new FormatException("Cannot parse the action message '" + message + "'.");
-                Hook(element, element is ButtonBase ? "Click" : "MouseLeftButtonUp", match.Groups[1].Value, match.Groups[2].Value);
+                Hook(element, match.Groups[1].Value, match.Groups[2].Value, match.Groups[3].Value);
             }
         }
 
@@ -95,7 +81,7 @@ namespace Caliburn.Micro
                     if (c == quote)
                         quote = '\0';
                 }
-                else if (c == '\'' || c == '"')
+                else if (c == '\'')
                     quote = c;
                 else if (c == '(' || c == '[')
                     depth++;
@@ -133,15 +119,8 @@ namespace Caliburn.Micro
                 if (method == null)
                     return;
 
-                // A text box's value reaches its property before an action that reads it runs.
-                if (source is TextBox box)
-                    BindingOperations.GetBindingExpression(box, TextBox.TextProperty)?.UpdateSource();
-
-                var context = new ActionExecutionContext { Source = source, EventArgs = eventArgs };
-                var parameters = method.GetParameters();
-                var values = new object[arguments.Length];
-                for (int i = 0; i < values.Length; i++)
-                    values[i] = Coerce(Evaluate(arguments[i], context), parameters[i].ParameterType);
+                var context = new ActionExecutionContext { Source = source };
+                var values = arguments.Select(a => Evaluate(a, context, eventArgs)).ToArray();
 
                 object result;
                 try
@@ -157,33 +136,20 @@ namespace Caliburn.Micro
                     await task;
             }
 
-            private static object Evaluate(string argument, ActionExecutionContext context)
+            private static object Evaluate(string argument, ActionExecutionContext context, object eventArgs)
             {
                 if (argument.StartsWith("$", StringComparison.Ordinal))
                 {
                     switch (argument.ToLowerInvariant())
                     {
                         case "$datacontext": return context.Source.DataContext;
-                        case "$eventargs": return context.EventArgs;
-                        case "$source": return context.Source;
+                        case "$eventargs": return eventArgs;
                     }
                     return MessageBinder.SpecialValues.TryGetValue(argument, out var special) ? special(context) : null;
                 }
-                if (argument.Length >= 2 && (argument[0] == '\'' || argument[0] == '"') && argument[argument.Length - 1] == argument[0])
+                if (argument.Length >= 2 && argument[0] == '\'' && argument[argument.Length - 1] == '\'')
                     return argument.Substring(1, argument.Length - 2);
                 return argument;
-            }
-
-            private static object Coerce(object value, Type type)
-            {
-                if (value == null)
-                    return type.IsValueType ? Activator.CreateInstance(type) : null;
-                if (type.IsInstanceOfType(value))
-                    return value;
-                var converter = TypeDescriptor.GetConverter(type);
-                if (converter.CanConvertFrom(value.GetType()))
-                    return converter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
-                return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
             }
         }
     }

@@ -17,13 +17,10 @@ namespace Caliburn.Micro
     }
 
     /// <summary>
-    /// What a special value is computed from: the element whose event fired, and that event's
-    /// arguments.
+    /// What a special value is computed from: the element whose event fired.
     /// </summary>
     public class ActionExecutionContext
     {
         public FrameworkElement Source { get; set; }
-
-        public object EventArgs { get; set; }
     }
 }

@@ -36,19 +36,7 @@ namespace Caliburn.Micro
             var viewType = AssemblySource.Instance.Concat(new[] { modelType.Assembly })
                 .Select(a => a.GetType(viewName, false))
                 .FirstOrDefault(t => t != null);
-            if (viewType == null)
-                return new TextBlock { Text = "Cannot find view for " + modelType.FullName + "." };
-
-            object view;
-            try
-            {
-                view = IoC.GetInstance(viewType, null);
-            }
-            catch (Exception)
-            {
-                view = null;
-            }
-            return (view ?? Activator.CreateInstance(viewType)) as UIElement;
+            return (UIElement)IoC.GetInstance(viewType, null);
         }
 
         internal static string ViewNameFor(string modelName)
@@ -118,7 +106,7 @@ namespace Caliburn.Micro
                     : null;
                 if (target == null || BindingOperations.GetBindingBase(element, target) != null)
                     continue;
-                var twoWay = (target == TextBox.TextProperty || target == ToggleButton.IsCheckedProperty) && property.GetSetMethod() != null;
+                var twoWay = target == TextBox.TextProperty || target == ToggleButton.IsCheckedProperty;
                 element.SetBinding(target, new Binding(property.Name)
                 {
                     Mode = twoWay ? BindingMode.TwoWay : BindingMode.OneWay,
@@ -130,13 +118,9 @@ namespace Caliburn.Micro
 
         private static void BindNamedHosts(object model, FrameworkElement view)
         {
-            if (Bound.TryGetValue(view, out var previous))
-            {
-                if (ReferenceEquals(previous.Model, model))
-                    return;
-                previous.Detach();
-                Bound.Remove(view);
-            }
+            // A view shown again is bound again to the same model.
+            if (Bound.TryGetValue(view, out _))
+                return;
 
             var hosts = new Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>>();
             foreach (var property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
@@ -149,7 +133,7 @@ namespace Caliburn.Micro
             if (hosts.Count == 0)
                 return;
 
-            var bound = new NamedHosts(model, view, hosts);
+            var bound = new NamedHosts(model, hosts);
             Bound.Add(view, bound);
             bound.UpdateAll();
         }
@@ -161,9 +145,9 @@ namespace Caliburn.Micro
 
         internal static void ShowIn(ContentControl host, object value)
         {
-            if (value == null || value is string || value.GetType().IsPrimitive || value is UIElement)
+            if (value == null)
             {
-                host.Content = value;
+                host.Content = null;
                 return;
             }
             if (host.Content is FrameworkElement current && ReferenceEquals(current.DataContext, value))
@@ -176,29 +160,17 @@ namespace Caliburn.Micro
 
         private sealed class NamedHosts
         {
-            private readonly FrameworkElement view;
             private readonly Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>> hosts;
-            private readonly PropertyChangedEventHandler handler;
 
-            public NamedHosts(object model, FrameworkElement view, Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>> hosts)
+            public NamedHosts(object model, Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>> hosts)
             {
                 Model = model;
-                this.view = view;
                 this.hosts = hosts;
                 if (model is INotifyPropertyChanged notifying)
-                {
-                    handler = OnPropertyChanged;
-                    notifying.PropertyChanged += handler;
-                }
+                    notifying.PropertyChanged += OnPropertyChanged;
             }
 
             public object Model { get; }
-
-            public void Detach()
-            {
-                if (handler != null && Model is INotifyPropertyChanged notifying)
-                    notifying.PropertyChanged -= handler;
-            }
 
             public void UpdateAll()
             {
@@ -214,18 +186,10 @@ namespace Caliburn.Micro
 
             private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
             {
-                Action update;
                 if (string.IsNullOrEmpty(e.PropertyName))
-                    update = UpdateAll;
+                    UpdateAll();
                 else if (hosts.ContainsKey(e.PropertyName))
-                    update = () => Update(e.PropertyName);
-                else
-                    return;
-
-                if (view.Dispatcher.CheckAccess())
-                    update();
-                else
-                    view.Dispatcher.BeginInvoke(update);
+                    Update(e.PropertyName);
             }
         }
     }

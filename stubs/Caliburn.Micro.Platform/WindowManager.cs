@@ -2,7 +2,6 @@
 // WindowManager. Written from NorvoZa's callers; not the real library's code.
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Data;
 
 namespace Caliburn.Micro
 {
@@ -12,8 +11,7 @@ namespace Caliburn.Micro
     public interface IWindowManager
     {
         /// <summary>
-        /// Shows the model's view in a window (a view that is not a Window is wrapped in one),
-        /// after activating the model.
+        /// Shows the model's view, a Window, after activating the model.
         /// </summary>
         Task ShowWindowAsync(object rootModel);
     }
@@ -22,24 +20,8 @@ namespace Caliburn.Micro
     {
         public async Task ShowWindowAsync(object rootModel)
         {
-            var view = ViewLocator.LocateForModel(rootModel);
-            var window = view as Window;
-            if (window == null)
-            {
-                window = new Window
-                {
-                    Content = view,
-                    SizeToContent = SizeToContent.WidthAndHeight,
-                    WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                };
-            }
-
-            ViewModelBinder.Bind(rootModel, view);
-            if (rootModel is IHaveDisplayName && string.IsNullOrEmpty(window.Title)
-                && BindingOperations.GetBindingBase(window, Window.TitleProperty) == null)
-            {
-                window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Source = rootModel, Mode = BindingMode.OneWay });
-            }
+            var window = (Window)ViewLocator.LocateForModel(rootModel);
+            ViewModelBinder.Bind(rootModel, window);
 
             if (rootModel is IActivate activate)
                 await activate.ActivateAsync();

@@ -1,6 +1,6 @@
 // Stand-in for Caliburn.Micro's WPF part (Caliburn.Micro.Platform): the WPF platform provider that
-// Caliburn.Micro.Core uses to reach the UI thread, to learn when a view is loaded and to close a
-// window. Written from NorvoZa's callers; not the real library's code.
+// Caliburn.Micro.Core uses to reach the UI thread and to learn when a view is loaded (no view is
+// closed through it). Written from NorvoZa's callers; not the real library's code.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -82,23 +82,7 @@ namespace Caliburn.Micro
 
         public Func<CancellationToken, Task> GetViewCloseAction(object viewModel, ICollection<object> views, bool? dialogResult)
         {
-            return cancellationToken =>
-            {
-                foreach (var view in views)
-                {
-                    var window = view as Window ?? (view is DependencyObject d ? Window.GetWindow(d) : null);
-                    if (window == null)
-                        continue;
-                    if (dialogResult != null)
-                    {
-                        try { window.DialogResult = dialogResult; }
-                        catch (InvalidOperationException) { /* not shown as a dialog */ }
-                    }
-                    window.Close();
-                    break;
-                }
-                return Task.CompletedTask;
-            };
+            return cancellationToken => Task.CompletedTask;
         }
     }
 }

@@ -60,12 +60,6 @@ namespace Unosquare.FFME.Common
 
     public class MediaFailedEventArgs : EventArgs
     {
-        public MediaFailedEventArgs(Exception errorException)
-        {
-            ErrorException = errorException;
-        }
-
-        public Exception ErrorException { get; }
     }
 
     public class PositionChangedEventArgs : EventArgs

@@ -20,9 +20,6 @@ namespace Unosquare.FFME
     /// </summary>
     public class MediaElement : UserControl, IDisposable
     {
-        /// <summary>How long <see cref="Open(Uri)"/> waits for WPF to open the media.</summary>
-        private static readonly TimeSpan OpenTimeout = TimeSpan.FromSeconds(10);
-
         private static readonly IReadOnlyDictionary<string, string> NoMetadata = new Dictionary<string, string>();
 
         private readonly WpfMediaElement player;
@@ -145,9 +142,9 @@ namespace Unosquare.FFME
             {
                 path = await Task.Run(() => CopyToTempFile(stream));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                MediaFailed?.Invoke(this, new MediaFailedEventArgs(ex));
+                MediaFailed?.Invoke(this, new MediaFailedEventArgs());
                 return false;
             }
             tempFile = path;
@@ -247,20 +244,10 @@ namespace Unosquare.FFME
                 // without starting playback.
                 player.Pause();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                FailOpen(ex);
-                return pending.Task;
+                FailOpen();
             }
-
-            var timeout = new DispatcherTimer(DispatcherPriority.Normal, Dispatcher) { Interval = OpenTimeout };
-            timeout.Tick += (s, e) =>
-            {
-                timeout.Stop();
-                if (opening == pending)
-                    FailOpen(new TimeoutException("The media did not open within " + OpenTimeout.TotalSeconds + " s."));
-            };
-            timeout.Start();
             return pending.Task;
         }
 
@@ -280,14 +267,14 @@ namespace Unosquare.FFME
 
         private void PlayerMediaFailed(object sender, ExceptionRoutedEventArgs e)
         {
-            FailOpen(e.ErrorException);
+            FailOpen();
         }
 
-        private void FailOpen(Exception error)
+        private void FailOpen()
         {
             var pending = opening;
             CloseMedia();
-            MediaFailed?.Invoke(this, new MediaFailedEventArgs(error));
+            MediaFailed?.Invoke(this, new MediaFailedEventArgs());
             pending?.TrySetResult(false);
         }
 
