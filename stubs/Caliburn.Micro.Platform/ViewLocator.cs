@@ -56,9 +56,7 @@ namespace Caliburn.Micro
     /// </summary>
     internal static class ViewModelBinder
     {
-        private static readonly ConditionalWeakTable<FrameworkElement, NamedHosts> Bound =
-            new ConditionalWeakTable<FrameworkElement, NamedHosts>();
-        private static readonly ConditionalWeakTable<FrameworkElement, object> Conventional =
+        private static readonly ConditionalWeakTable<FrameworkElement, object> Bound =
             new ConditionalWeakTable<FrameworkElement, object>();
 
         public static void Bind(object model, UIElement view)
@@ -67,10 +65,11 @@ namespace Caliburn.Micro
             {
                 element.DataContext = model;
                 element.SetValue(Message.TargetProperty, model);
-                BindNamedHosts(model, element);
-                if (!Conventional.TryGetValue(element, out _))
+                // A view shown again is bound again to the same model: its hosts and conventions stand.
+                if (!Bound.TryGetValue(element, out _))
                 {
-                    Conventional.Add(element, model);
+                    Bound.Add(element, model);
+                    BindNamedHosts(model, element);
                     ApplyConventions(model.GetType(), element);
                 }
             }
@@ -118,10 +117,6 @@ namespace Caliburn.Micro
 
         private static void BindNamedHosts(object model, FrameworkElement view)
         {
-            // A view shown again is bound again to the same model.
-            if (Bound.TryGetValue(view, out _))
-                return;
-
             var hosts = new Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>>();
             foreach (var property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -133,9 +128,7 @@ namespace Caliburn.Micro
             if (hosts.Count == 0)
                 return;
 
-            var bound = new NamedHosts(model, hosts);
-            Bound.Add(view, bound);
-            bound.UpdateAll();
+            new NamedHosts(model, hosts).UpdateAll();
         }
 
         private static bool IsPlainHost(ContentControl host)
@@ -160,17 +153,16 @@ namespace Caliburn.Micro
 
         private sealed class NamedHosts
         {
+            private readonly object model;
             private readonly Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>> hosts;
 
             public NamedHosts(object model, Dictionary<string, KeyValuePair<ContentControl, PropertyInfo>> hosts)
             {
-                Model = model;
+                this.model = model;
                 this.hosts = hosts;
                 if (model is INotifyPropertyChanged notifying)
                     notifying.PropertyChanged += OnPropertyChanged;
             }
-
-            public object Model { get; }
 
             public void UpdateAll()
             {
@@ -181,7 +173,7 @@ namespace Caliburn.Micro
             private void Update(string name)
             {
                 var pair = hosts[name];
-                ShowIn(pair.Key, pair.Value.GetValue(Model));
+                ShowIn(pair.Key, pair.Value.GetValue(model));
             }
 
             private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
