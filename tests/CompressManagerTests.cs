@@ -43,5 +43,32 @@ namespace NorvoZa.Tests
             Assert.Equal(1, completions);
             Assert.Equal("lesson", completed);
         }
+
+        [Fact]
+        public void EachEntryOfAPackageIsUnpackedToItsOwnFileAndAFailureReachesTheCaller()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "norvoza-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var archive = Path.Combine(dir, "unit.7z");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "unit.7z"), archive);
+            var completions = 0;
+            EventHandler<object> onCompleted = (s, e) => completions++;
+            CompressManager.Manager.UnCompressComplated += onCompleted;
+            try
+            {
+                CompressManager.Manager.SevenZipUnCompress(archive, "unit", true);
+                Assert.Equal("Unit 1: Hello, Alice!\n", File.ReadAllText(Path.Combine(dir, "a.txt")));
+                Assert.Equal("Unit 1 words: hello, morning, thanks\n", File.ReadAllText(Path.Combine(dir, "sub", "b.txt")));
+                Assert.Equal(1, completions);
+
+                var broken = Path.Combine(dir, "broken.7z");
+                File.WriteAllText(broken, "not an archive");
+                Assert.ThrowsAny<Exception>(() => CompressManager.Manager.SevenZipUnCompress(broken, "broken", true));
+            }
+            finally
+            {
+                CompressManager.Manager.UnCompressComplated -= onCompleted;
+            }
+        }
     }
 }

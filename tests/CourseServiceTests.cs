@@ -128,6 +128,9 @@ namespace NorvoZa.Tests
 
             Assert.False(await Course.DeleteCommentInfo(written.CommentId));
             await fx.LogIn(writer, "secret1");
+            // A gateway's HTML page in place of the reply deletes nothing.
+            await fx.TestCall("/test/gateway-page");
+            Assert.False(await Course.DeleteCommentInfo(written.CommentId));
             Assert.True(await Course.DeleteCommentInfo(written.CommentId));
             Assert.Empty((await Course.GetCourseCommentList(10111, 1, 1)).Data);
             Assert.Null((await Course.GetCourseCommentDetailInfo(written.CommentId)).Data);

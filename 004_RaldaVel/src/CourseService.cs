@@ -150,7 +150,7 @@ namespace RaldaVel
             var res = await GetDataResult<object, JObject>(new JObject { ["type"] = type, ["id"] = id }, "v9_news_commentpraise");
             if (res?.Code == "200")
             {
-                return string.IsNullOrEmpty(res.Msg) ? res.Data.ToString() : res.Msg;
+                return string.IsNullOrEmpty(res.Msg) ? res.Data?.ToString() : res.Msg;
             }
             return string.IsNullOrEmpty(res?.Msg) ? res?.Error : res.Msg;
         }
@@ -171,8 +171,8 @@ namespace RaldaVel
         {
             var para = new JObject { ["comment_id"] = cmtId };
             var res = await GetDataResult<JObject, JObject>(para, "comment_deletecomment");
-            // Success is judged by an empty Msg rather than by Code.
-            return string.IsNullOrEmpty(res?.Msg);
+            // Success is judged by a reply with an empty Msg rather than by Code.
+            return res != null && string.IsNullOrEmpty(res.Msg);
         }
 
         public async Task<int> PraiseCommentRequestSubmit(int cmtId)

@@ -38,7 +38,8 @@ namespace RaldaVel
             {
                 return null;
             }
-            var apInfo = Process.GetCurrentProcess().MainModule.FileVersionInfo;
+            FileVersionInfo apInfo;
+            using (var process = Process.GetCurrentProcess()) apInfo = process.MainModule.FileVersionInfo;
             // The version code joins the file version parts with no separator. For example, 1.2.3
             // gives 123 and 1.12.3 gives 1123, so different versions can produce the same code.
             var req = new DataRequest<P>
@@ -62,14 +63,14 @@ namespace RaldaVel
 
         protected async Task<string> GetResponseString(string url, IDictionary<string, object> parameters = null)
         {
-            var res = await GetResponseString(HttpMethod.Get, url, null, null, null);
+            var res = await GetResponseString(HttpMethod.Get, url, parameters, null, null);
             return res;
         }
 
 
         protected async Task<byte[]> GetResponseBytes(string url, IDictionary<string, object> parameters = null)
         {
-            var ByteArray = await GetResponseByteArray(HttpMethod.Get, url, null, null, null);
+            var ByteArray = await GetResponseByteArray(HttpMethod.Get, url, parameters, null, null);
             return ByteArray;
         }
 
@@ -197,7 +198,15 @@ namespace RaldaVel
                     return default;
                 }
             }
-            var jObj = JObject.Parse(json);
+            JObject jObj;
+            try
+            {
+                jObj = JObject.Parse(json);
+            }
+            catch (Exception)
+            {
+                return default;
+            }
             // Both "Code" and "code" are accepted.
             if (jObj["Code"] != null || jObj["code"] != null)
             {

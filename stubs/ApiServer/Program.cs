@@ -2,7 +2,8 @@
 // (RaldaVel's ServiceBase, CourseService, UserService, FileService), not the real server. It listens on
 // 127.0.0.1 only: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
 // State is kept in memory; the catalogue comes from seed.json. With --TestEndpoints true it also
-// serves /test/..., the calls that only tests make (marking an order paid, expiring a token).
+// serves /test/..., the calls that only tests make (marking an order paid, expiring a token, answering
+// the next call with a network gateway's HTML page).
 using ApiServer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -20,10 +21,17 @@ var store = new Store(Path.Combine(AppContext.BaseDirectory, "seed.json"),
 var api = new Api(store, app.Logger);
 string Base(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
 IResult Json(JObject o) => Results.Content(o.ToString(Formatting.None), "application/json");
+var gatewayPage = false;
 
 app.MapPost("/app/mobile/index.php", async (HttpContext c) =>
 {
     var body = await new StreamReader(c.Request.Body).ReadToEndAsync();
+    lock (store)
+        if (gatewayPage)
+        {
+            gatewayPage = false;
+            return Results.Content("<html><style>body { margin: 0 }</style><body>Please sign in to the network</body></html>", "text/html");
+        }
     JObject req;
     try { req = JObject.Parse(body); } catch (JsonException) { return Results.BadRequest(); }
     lock (store) return Json(api.Handle(req, Base(c)));
@@ -61,6 +69,7 @@ app.MapGet("/pay/qrcode/{id}.bmp", (string id, HttpContext c) =>
 if (builder.Configuration.GetValue<bool>("TestEndpoints"))
 {
     app.MapPost("/test/orders/{id}/paid", (string id) => { lock (store) return store.MarkPaid(id) ? Results.Ok() : Results.NotFound(); });
+    app.MapPost("/test/gateway-page", () => { lock (store) gatewayPage = true; return Results.Ok(); });
     app.MapPost("/test/users/{uid:int}/expire-token", (int uid) =>
     {
         lock (store)

@@ -119,7 +119,8 @@ namespace QuaroDor
         {
             resStr = "";
             callback = new SkegnCallback(ReviewCallBack);
-            if (StartSkegn(engine, para, rId, callback, GCHandle.ToIntPtr(GCHandle.Alloc("this-is-usrdata"))) != 0)
+            GCHandle usrdata = GCHandle.Alloc("this-is-usrdata");
+            if (StartSkegn(engine, para, rId, callback, GCHandle.ToIntPtr(usrdata)) != 0)
                 throw new Exception($"start skegn failed");
             using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
@@ -143,6 +144,7 @@ namespace QuaroDor
                 }
             });
             isTest = false;
+            usrdata.Free();
             return string.IsNullOrEmpty(resStr) ? new ReviewResultDataInfo() : JsonConvert.DeserializeObject<ReviewResultDataInfo>(resStr);
         }
 
@@ -246,7 +248,8 @@ namespace QuaroDor
         /// <returns></returns>
         public static string MD5EncryptString(string text)
         {
-            StringBuilder builder = new StringBuilder();
+            // Room for the 32 hex characters of the digest.
+            StringBuilder builder = new StringBuilder(32);
             MD5EncryptString(text ?? "", builder);
             return builder.ToString().Trim();
         }

@@ -22,6 +22,7 @@ namespace QuaroDor
         private string unComDir = "";
         private long totalFilesSize;
         private long compressFilesSize;
+        private bool isSingleEntry;
         public static CompressManager Manager => manager;
 
         public event EventHandler<object> UnCompressProgress;
@@ -44,6 +45,7 @@ namespace QuaroDor
                         unComDir = file.DirectoryName;
                         unCompressFileName = Path.GetFileNameWithoutExtension(file.Name);
                         totalFilesSize = archive.TotalUncompressSize;
+                        isSingleEntry = archive.Entries.Count(entry => !entry.IsDirectory) == 1;
                         using (IReader reader = archive.ExtractAllEntries())
                         {
                             reader.EntryExtractionProgress -= ReaderEntryExtractionProgress;
@@ -55,6 +57,7 @@ namespace QuaroDor
                                     string fileToWrite = GetFileFullPath(reader.Entry.Key, name, isWantFileName);
                                     if (!string.IsNullOrEmpty(fileToWrite))
                                     {
+                                        Directory.CreateDirectory(Path.GetDirectoryName(fileToWrite));
                                         reader.WriteEntryToFile(fileToWrite);
                                     }
                                 }
@@ -65,6 +68,10 @@ namespace QuaroDor
             }
             catch (Exception)
             {
+                // The next unpacking starts its progress afresh; the caller learns of the failure.
+                compressFilesSize = 0;
+                totalFilesSize = 0;
+                throw;
             }
         }
 
@@ -88,13 +95,15 @@ namespace QuaroDor
         }
 
         /// <summary>
-        /// 获取解压文件保存路径
+        /// 获取解压文件保存路径: a single-entry package is saved under the given name, each entry of a
+        /// larger one under its own path
         /// </summary>
         /// <param name="path"></param>
         /// <param name="name"></param>
         /// <returns></returns>
         private string GetFileFullPath(string path, string name, bool isWantFileName)
         {
+            name = isSingleEntry ? name : path;
             return Path.Combine(string.IsNullOrEmpty(unComDir) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Download") : unComDir, isWantFileName ? name : Common.MD5EncryptString(name));
         }
     }

@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 
 namespace QuaroDor
@@ -20,7 +22,7 @@ namespace QuaroDor
             try
             {
                 long num = quality;
-                Bitmap bitmap = new Bitmap(sourceFile);
+                using Bitmap bitmap = new Bitmap(sourceFile);
                 ImageCodecInfo encoderInfo = GetEncoderInfo("image/jpeg");
                 System.Drawing.Imaging.Encoder quality2 = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters encoderParameters = new EncoderParameters(1);
@@ -28,7 +30,7 @@ namespace QuaroDor
                 encoderParameters.Param[0] = encoderParameter;
                 float width = bitmap.Width;
                 float height = bitmap.Height;
-                Bitmap bitmap2 = new Bitmap((int)(width / (float)multiple), (int)(height / (float)multiple));
+                using Bitmap bitmap2 = new Bitmap((int)(width / (float)multiple), (int)(height / (float)multiple));
                 var graphics = Graphics.FromImage(bitmap2);
                 graphics.DrawImage(bitmap, 0f, 0f, width / (float)multiple, height / (float)multiple);
                 graphics.Dispose();
@@ -49,6 +51,7 @@ namespace QuaroDor
                 JpegBitmapEncoder jpg = new JpegBitmapEncoder();
                 jpg.Frames.Add(BitmapFrame.Create(bitImage));
                 jpg.Save(stream);
+                stream.Position = 0;
                 return stream;
             }
             return null;
@@ -60,6 +63,7 @@ namespace QuaroDor
             using (Bitmap bitmap = new Bitmap(sourcePath))
             {
                 bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                stream.Position = 0;
                 return stream;
             }
         }
@@ -73,11 +77,12 @@ namespace QuaroDor
              * 创建一个新的图像使用具有指定的大小的指定图像。
              */
             //根据源文件地址获得图片
-            Image img = new Bitmap(sourcePath);
+            using (Image img = new Bitmap(sourcePath))
             //根据指明的宽高比列缩小图片
             using (Bitmap bitmap = new Bitmap(img, width, height))
             {
                 bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                stream.Position = 0;
                 //返回缩小处理之后的图片的输入流
                 return stream;
             }
@@ -91,12 +96,18 @@ namespace QuaroDor
             Bitmap bitmap = new Bitmap(width, height);
             Graphics graphics = Graphics.FromImage(bitmap);
             graphics.DrawImage(pic, 0, 0, new Rectangle(offsetX, offsetY, width, height), GraphicsUnit.Pixel);
-            Bitmap result = Bitmap.FromHbitmap(bitmap.GetHbitmap());
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            Bitmap result = Bitmap.FromHbitmap(hBitmap);
             result.Save(toImagePath, ImageFormat.Jpeg);
             result.Dispose();
+            DeleteObject(hBitmap);
             graphics.Dispose();
             bitmap.Dispose();
+            pic.Dispose();
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         private static ImageCodecInfo GetEncoderInfo(string mimeType)
         {

@@ -93,8 +93,8 @@ namespace QuaroDor
         {
             IsFinishRecord = false;
             // The extension is appended here, so fileName must be given without one; "rec/a" with
-            // isRecMp3 true becomes "rec/a.mp3".
-            this.mp3FileName = fileName + "."+ (isRecMp3 ?"mp3" : "wav");
+            // isRecMp3 true becomes the full path of "rec/a.mp3".
+            this.mp3FileName = Path.GetFullPath(fileName + "."+ (isRecMp3 ?"mp3" : "wav"));
             if (!Directory.Exists(Path.GetDirectoryName(mp3FileName)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(mp3FileName));
@@ -105,6 +105,9 @@ namespace QuaroDor
             {
                 Directory.CreateDirectory(tempPath);
             }
+            // A capture initialised before and never started is let go with its temp file.
+            waveWriter?.Dispose();
+            this.capture?.Dispose();
             using (var capture = new MMDeviceEnumerator())
             {
                 var syCap = capture.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Console);
