@@ -126,11 +126,13 @@ namespace NorvoZa.ViewModels
         {
             if (FilterGradeSelectedIndex > -1)
             {
-                // The press index is reset before the reload, so it never points into a list from
-                // another grade.
+                // The press index is reset and the courses are cleared before the reload, so
+                // neither belongs to another grade.
                 PressSelectedIndex = -1;
 
                 PressList?.Clear();
+
+                CourseList?.Clear();
 
                 await LoadingDataOperateInfo(LoadCourseList());
             }
@@ -155,8 +157,8 @@ namespace NorvoZa.ViewModels
         {
             var response = await DataHandle(() => CourseService.ServiceInstance.GetCourseList(GradeList[FilterGradeSelectedIndex].GradeId, -1));
 
-            // An empty or failed response keeps the previous cDataList, and PressList stays
-            // cleared.
+            // An empty or failed response keeps the previous cDataList, and PressList and
+            // CourseList stay cleared.
             if (response?.Data?.Count > 0)
             {
                 cDataList = response.Data;
@@ -209,8 +211,8 @@ namespace NorvoZa.ViewModels
             else
             {
                 // Without back navigation, the first grade is chosen and the press and course
-                // lists load in a cascade.
-                FilterGradeSelectedIndex = 0;
+                // lists load in a cascade; with no grade list nothing is chosen or loaded.
+                FilterGradeSelectedIndex = GradeList?.Count > 0 ? 0 : -1;
 
                 await SelectedGradeInfo();
             }

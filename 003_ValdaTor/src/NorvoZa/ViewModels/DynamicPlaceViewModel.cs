@@ -75,7 +75,8 @@ namespace NorvoZa.ViewModels
         /// </summary>
         public async Task DynamicListDataLoading()
         {
-            // OnInitialize has already loaded page 1, so each call here requests the next page.
+            // OnInitialize has already loaded page 1, so each call here requests the next page;
+            // a failed request steps back, so the next call asks for that page again.
             pageIndex++;
 
             await LoadDynamicPlaceInfoList();
@@ -147,6 +148,10 @@ namespace NorvoZa.ViewModels
                         IsExistsDynamicList = true;
                     }
                 }
+            }
+            else if (response.Data == null && pageIndex > 1)
+            {
+                pageIndex--;
             }
         }
         #endregion

@@ -192,6 +192,10 @@ namespace NorvoZa.ViewModels
             Score = 0;
             TopicResultList.Clear();
             TopicInfoList.Clear();
+            // A new attempt also starts its used time from zero.
+            uTime = 0;
+            dtCurrent = DateTime.Now;
+            await DeleteContentData(saveTopicName + "_UseTime");
             await DeleteContentData(saveTopicName);
             await LoadLessonList();
         }
@@ -261,12 +265,17 @@ namespace NorvoZa.ViewModels
                 if (isSucc)
                 {
                     lstrslog = null;
-                    await SaveContentInfo<List<ReciteLessonLogInfo>>(null, "ReciteLessonLogList");
+                    await DeleteContentData("ReciteLessonLogList");
                     await SaveContentInfo(uTime, saveTopicName + "_UseTime");
                     TopicInfoList.ForEach(p =>
                     {
                         p.IsFinishTopic = true;
                     });
+                }
+                else
+                {
+                    await SaveContentInfo(lstrslog, "ReciteLessonLogList");
+                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
                 }
                 await LoadingOperate(false, "",true);
             }
@@ -294,10 +303,9 @@ namespace NorvoZa.ViewModels
         }
         protected override async Task OnInitialize()
         {
-            // The three ids are joined with no separator, so course 1, unit 23, chapter 4 and
-            // course 12, unit 3, chapter 4 share the key "ReciteLessonTopic_1234" and read each
-            // other's saved progress.
-            saveTopicName = string.Format("ReciteLessonTopic_{0}{1}{2}", AppConfigDataInfo.CourseId, UnitId, ChapterId);
+            // The three ids are joined with separators, so course 1, unit 23, chapter 4 and
+            // course 12, unit 3, chapter 4 keep their saved progress apart.
+            saveTopicName = string.Format("ReciteLessonTopic_{0}_{1}_{2}", AppConfigDataInfo.CourseId, UnitId, ChapterId);
             uTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
             await LoadingDataOperateInfo(LoadLessonList(), "加载中...", true);
         }

@@ -62,8 +62,8 @@ namespace NorvoZa.ViewModels
             if (info != null)
             {
                 // SingleOrDefault throws if two units, or two chapters in one unit, share the
-                // chapter id; a unit with no chapter list throws on the inner call.
-                var item = UnitList.SingleOrDefault(p => p.ChapterList.SingleOrDefault(c => c.ChapterId == info.ChapterId) != null);
+                // chapter id; a unit with no chapter list is passed over.
+                var item = UnitList.SingleOrDefault(p => p.ChapterList?.SingleOrDefault(c => c.ChapterId == info.ChapterId) != null);
                 if (item != null)
                 {
                     await EventAggregator.PublishOnUIThreadAsync(new MainMessageTran
@@ -124,22 +124,21 @@ namespace NorvoZa.ViewModels
                     if (subindex > -1)
                     {
                         // Moves to the next chapter in the same unit, or else to the first chapter
-                        // of the next unit; a next unit with no chapters throws instead of being
-                        // skipped.
+                        // of the next unit that has chapters; units with no chapters are skipped.
                         if (subindex < UnitList[index].ChapterList.Count - 1)
                         {
                             await SelectedChapterInfo(UnitList[index].ChapterList[subindex + 1]);
                             return;
                         }
-                        else if (index < UnitList.Count - 1)
+                        else if (UnitList.Skip(index + 1).FirstOrDefault(p => p.ChapterList?.Count > 0) is CourseUnitInfoEx nextUnit)
                         {
-                            await SelectedChapterInfo(UnitList[index + 1].ChapterList[0]);
+                            await SelectedChapterInfo(nextUnit.ChapterList[0]);
                             return;
                         }
                     }
                 }
-                // Reached for the last chapter of the last unit, and also when the unit or chapter
-                // from the message is not in the list.
+                // Reached for the last chapter of the last unit with chapters, and also when the
+                // unit or chapter from the message is not in the list.
                 NotifyInfo("已经没有训练了！");
             }
         }

@@ -26,8 +26,8 @@ namespace NorvoZa.ViewModels
         private bool isReviewTopic;
 
         /// <summary>
-        /// Seconds spent on this chapter, restored from the "_UseTime" entry so time accumulates
-        /// across visits.
+        /// Seconds spent on this chapter's current attempt, restored from the "_UseTime" entry so
+        /// time accumulates across visits; a reset starts it again from zero.
         /// </summary>
         private int uTime;
 
@@ -132,6 +132,10 @@ namespace NorvoZa.ViewModels
             Score = 0;
             TopicResultList.Clear();
             TopicInfoList.Clear();
+            // A new attempt also starts its used time from zero.
+            uTime = 0;
+            dtCurrent = DateTime.Now;
+            await DeleteContentData(saveTopicName + "_UseTime");
             // Deleting the stored topics makes LoadSentenceList rebuild fresh topics from the
             // server instead of restoring old answers.
             await DeleteContentData(saveTopicName);
@@ -199,13 +203,19 @@ namespace NorvoZa.ViewModels
 
                 if (await CourseService.ServiceInstance.SubmitCourseReciteSentenceLog(result))
                 {
-                    // After a successful submit the stored log list is overwritten with null so
-                    // the same entries are not sent again.
+                    // After a successful submit the stored log list is deleted so the same
+                    // entries are not sent again.
                     result = null;
-                    await SaveContentInfo<List<ReciteSentenceLogInfo>>(result, "ReciteSentenceLogList");
+                    await DeleteContentData("ReciteSentenceLogList");
                     await SaveContentInfo(uTime, saveTopicName + "_UseTime");
 
                     TopicInfoList.ForEach(p => p.IsFinishTopic = true);
+                }
+                else
+                {
+                    // A failed upload keeps the logs, this one included, for the next submit.
+                    await SaveContentInfo(result, "ReciteSentenceLogList");
+                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
                 }
 
                 await LoadingOperate(false, "", true);
@@ -232,9 +242,9 @@ namespace NorvoZa.ViewModels
 
         protected override async Task OnInitialize()
         {
-            // Ids are joined with no separator, so course 1 unit 12 chapter 3 and course 11 unit 2
-            // chapter 3 both give "ReciteSentenceTopic_1123".
-            saveTopicName = $"ReciteSentenceTopic_{AppConfigDataInfo.CourseId}{UnitId}{ChapterId}";
+            // Ids are joined with separators, so course 1 unit 12 chapter 3 and course 11 unit 2
+            // chapter 3 give "ReciteSentenceTopic_1_12_3" and "ReciteSentenceTopic_11_2_3".
+            saveTopicName = $"ReciteSentenceTopic_{AppConfigDataInfo.CourseId}_{UnitId}_{ChapterId}";
             uTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
 
             await LoadingDataOperateInfo(LoadSentenceList(), "加载中...", true);

@@ -43,8 +43,8 @@ namespace NorvoZa.ViewModels
             if (info != null)
             {
                 // Finds the unit that owns the chapter. Either SingleOrDefault throws if a chapter
-                // id appears more than once, or a ChapterList is null.
-                var unitInfo = UnitList.SingleOrDefault(p => p.ChapterList.SingleOrDefault(c => c.ChapterId == info.ChapterId) != null);
+                // id appears more than once; a unit with a null ChapterList is passed over.
+                var unitInfo = UnitList.SingleOrDefault(p => p.ChapterList?.SingleOrDefault(c => c.ChapterId == info.ChapterId) != null);
                 if (unitInfo != null)
                 {
                     await EventAggregator.PublishOnUIThreadAsync(new MainMessageTran
@@ -76,22 +76,22 @@ namespace NorvoZa.ViewModels
                     if (chapterIndex > -1)
                     {
                         // Next chapter within the same unit, otherwise the first chapter of the
-                        // next unit. An empty next unit makes ChapterList[0] throw.
+                        // next unit that has chapters; empty units are skipped.
                         if (chapterIndex < UnitList[unitIndex].ChapterList.Count - 1)
                         {
                             await SelectedChapterInfo(UnitList[unitIndex].ChapterList[chapterIndex + 1]);
                             return;
                         }
-                        else if (unitIndex < UnitList.Count - 1)
+                        else if (UnitList.Skip(unitIndex + 1).FirstOrDefault(p => p.ChapterList?.Count > 0) is CourseUnitInfoEx nextUnit)
                         {
-                            await SelectedChapterInfo(UnitList[unitIndex + 1].ChapterList[0]);
+                            await SelectedChapterInfo(nextUnit.ChapterList[0]);
                             return;
                         }
                     }
                 }
 
-                // Reached when this was the last chapter of the last unit or the ids were not
-                // found.
+                // Reached when this was the last chapter of the last unit with chapters or the
+                // ids were not found.
                 NotifyInfo("已经没有训练了！");
             }
         }

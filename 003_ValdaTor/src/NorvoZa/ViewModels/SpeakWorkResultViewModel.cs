@@ -214,8 +214,8 @@ namespace NorvoZa.ViewModels
         }
 
         /// <summary>
-        /// A like is allowed again one day after the last successful one; the time saved here is
-        /// what LoadDetailInfo compares against.
+        /// A like is allowed again one day after the last successful one on this record; the time
+        /// saved here is what LoadDetailInfo compares against.
         /// </summary>
         public async Task WorksPraise()
         {
@@ -223,7 +223,7 @@ namespace NorvoZa.ViewModels
             if (tag)
             {
                 IsCanPraiseRecord = false;
-                await this.SaveContentInfo(DateTime.Now.DateTimeToUnixTime(false),"PraiseRecordTime");
+                await this.SaveContentInfo(DateTime.Now.DateTimeToUnixTime(false),$"PraiseRecordTime{RecordId}");
                 NotifyInfo("点赞成功");
             }
             else
@@ -381,10 +381,10 @@ namespace NorvoZa.ViewModels
                     CurrentPlaySentence = SentenceList[0];
                 }
 
-                var praiseRecordTime = await this.GetContentInfo<long>("PraiseRecordTime");
+                var praiseRecordTime = await this.GetContentInfo<long>($"PraiseRecordTime{RecordId}");
                 // Liking is allowed if the record is not yet liked, if no like time was ever
-                // stored, or if the stored one is more than a day old. For example, a like made 25
-                // hours ago allows another.
+                // stored for this record, or if the stored one is more than a day old. For example,
+                // a like made 25 hours ago allows another.
                 IsCanPraiseRecord = res.Data.IsPraised == 0 || praiseRecordTime == 0 ||
                                     (DateTime.Now - RalletraControl.Common.CommonExtension.UnixTimeToDataTime(praiseRecordTime, false)).TotalDays > 1;
             }

@@ -63,8 +63,8 @@ namespace NorvoZa.ViewModels
 
         public async Task WorkListDataLoading()
         {
-            // The page is advanced before loading; if the request fails, that page is skipped on
-            // the next call.
+            // The page is advanced before loading; if the request fails, LoadMyWorksList steps
+            // back so the next call asks for that page again.
             pageIndex++;
             await LoadMyWorksList();
             // Set to true and back to false at once so the view sees a pulse signalling that this
@@ -107,6 +107,8 @@ namespace NorvoZa.ViewModels
                     }
                 }
             }
+            else if (respData.Data == null && pageIndex > 1)
+                pageIndex--;
         }
     }
 }

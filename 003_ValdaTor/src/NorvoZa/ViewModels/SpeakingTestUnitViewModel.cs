@@ -134,11 +134,12 @@ namespace NorvoZa.ViewModels
         {
             if (message != null)
             {
-                // UnitList may still be null if a message arrives before loading finishes.
-                var vUnitInfo = UnitList.SingleOrDefault(p => p.UnitId == message.UnitId);
+                // UnitList may still be null if a message arrives before loading finishes, and a
+                // unit with no chapters has no ChapterList; either way nothing is updated.
+                var vUnitInfo = UnitList?.SingleOrDefault(p => p.UnitId == message.UnitId);
                 if (vUnitInfo != null)
                 {
-                    var vChapterInfo = vUnitInfo.ChapterList.SingleOrDefault(p => p.ChapterId == message.ChapterId);
+                    var vChapterInfo = vUnitInfo.ChapterList?.SingleOrDefault(p => p.ChapterId == message.ChapterId);
 
                     if (vChapterInfo != null)
                     {
