@@ -279,8 +279,8 @@ namespace RalriRel
             var ob = e.NewValue as string;
             if (ob != null && !string.IsNullOrEmpty(ob))
             {
-                // The operation mask covers the controls while loading. The Play state handler or
-                // MediaPlayerFailed hides it again.
+                // The operation mask covers the controls while loading. The Play state handler,
+                // MediaPlayerFailed or a failed SetMediaPlay hides it again.
                 dp.gdOpMask.Visibility = Visibility.Visible;
                 dp.isStartMove = true;
                 await dp.SetMediaPlay();
@@ -574,7 +574,7 @@ namespace RalriRel
         /// <summary>
         /// Toggles full screen. The content column is collapsed to Auto and the host window is
         /// told. Entering full screen starts the timers that hide the top and bottom bars and the
-        /// cursor.
+        /// cursor; leaving it stops them and shows the cursor again.
         /// </summary>
         private async void FullScreenMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -591,6 +591,10 @@ namespace RalriRel
                 TimeKeepingTopBottom();
                 TimeKeepingCursor();
             }
+            else
+            {
+                TimeKeepingClickOp(true);
+            }
             await vm?.EventAggregator.PublishOnUIThreadAsync(new MainMessageTran { MessageType = MainMessageType.ScreenState, IsFullScreen = isFull });
         }
 
@@ -601,22 +605,23 @@ namespace RalriRel
         }
 
         /// <summary>
-        /// Skips 5 s forward. At or past the end it wraps to zero instead of seeking beyond the
-        /// duration. This assumes NaturalDuration has a value.
+        /// Skips 5 s forward, at most to the end. At or past the end it wraps to zero. Without a
+        /// duration (nothing open yet, or a live stream) it does nothing.
         /// </summary>
         private void NextFiveMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             Dispatcher.Invoke(() =>
             {
+                if (media.NaturalDuration == null) return;
                 var currentPoint = media.Position.TotalSeconds;
                 var totalPoint = media.NaturalDuration.Value.TotalSeconds;
-                media.Position = currentPoint >= totalPoint ? TimeSpan.Zero : TimeSpan.FromSeconds(currentPoint + 5);
+                media.Position = currentPoint >= totalPoint ? TimeSpan.Zero : TimeSpan.FromSeconds(Math.Min(currentPoint + 5, totalPoint));
             });
         }
 
         /// <summary>
-        /// Rewinds 5 s while paused and resumes after 500 ms. A position under 5 s can produce a
-        /// negative target, because only positions at or below zero are clamped.
+        /// Rewinds 5 s while paused and resumes after 500 ms. Within the first 5 s it goes back to
+        /// the start.
         /// </summary>
         private void PreviousFiveMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -624,7 +629,7 @@ namespace RalriRel
             {
                 await media.Pause();
                 var currentPoint = media.Position.TotalSeconds;
-                media.Position = currentPoint <= 0 ? TimeSpan.Zero : TimeSpan.FromSeconds(currentPoint - 5);
+                media.Position = currentPoint <= 5 ? TimeSpan.Zero : TimeSpan.FromSeconds(currentPoint - 5);
                 await Task.Delay(500);
                 await media.Play();
             });
@@ -1286,10 +1291,8 @@ namespace RalriRel
                 {
                     if (args?.Info?.Metadata?.Count > 0)
                     {
-                        // SingleOrDefault throws when more than one metadata value contains "kei".
-                        // That exception is raised inside the event handler and not in the
-                        // surrounding try.
-                        isDecrypt = args.Info.Metadata.ContainsKey("kei") || args.Info.Metadata.Values.SingleOrDefault(p => p.Contains("kei")) != null;
+                        // Any number of metadata values may contain "kei"; one is enough.
+                        isDecrypt = args.Info.Metadata.ContainsKey("kei") || args.Info.Metadata.Values.Any(p => p.Contains("kei"));
                     }
                     // The probe element closes and disposes itself from inside its own
                     // MediaOpening handler, so it never reaches playback.
@@ -1312,8 +1315,7 @@ namespace RalriRel
         /// Opens the current MediaPlayUrl. It prefers a downloaded local file, which is decrypted
         /// to a temp copy and played from that copy. Otherwise it streams the URL, either through
         /// HttpLoadStream when the probe found the "kei" metadata marker or straight from the URL.
-        /// Every exception is swallowed, so a failed open only shows as the player staying in its
-        /// Init state.
+        /// A failed decrypt or open takes the loading mask away and tells the user.
         /// </summary>
         private async Task SetMediaPlay(bool isRePlay = false)
         {
@@ -1323,6 +1325,15 @@ namespace RalriRel
                 // FFME would still hold the old input stream while inputStream is replaced.
                 await media.Close();
                 inputStream = null;
+                // The previous lesson's network stream goes with its media, and its progress
+                // handler is detached.
+                playStream?.Close();
+                playStream = null;
+                if (hv != null)
+                {
+                    hv.CloseStream();
+                    hv.DownloadProgressChanged -= DownloadProgressChanged;
+                }
                 // Resets the sentence cursor so sentence tracking in PositionChanged starts again
                 // from the first time code of the new lesson.
                 senIndex = 0;
@@ -1378,8 +1389,8 @@ namespace RalriRel
                         if (new[] { MediaPlaybackState.Close, MediaPlaybackState.Stop }.Contains(media.MediaState) && isMediaDecry)
                         {
                             if (IsClosePlayer) return;
-                            // hv is kept in a field so CloseInfo can close its stream and detach
-                            // DownloadProgressChanged.
+                            // hv is kept in a field so CloseInfo, or the next SetMediaPlay, can close
+                            // its stream and detach DownloadProgressChanged.
                             hv = await HttpLoadStream.CreateHttpVideo(MediaPlayUrl);
                             hv.DownloadProgressChanged += DownloadProgressChanged;
                             playStream = await hv.GetMediaStream();
@@ -1397,10 +1408,11 @@ namespace RalriRel
                             {
                                 var mUrl = new Uri(MediaPlayUrl, UriKind.RelativeOrAbsolute);
                                 // Extensions outside mp3, mp4, m3u8 and m3u are replaced with
-                                // ".mp3". For example, "…/x.aac" becomes "…/x.mp3". The check
+                                // ".mp3"; an address without one is opened as it is. For example,
+                                // "…/x.aac" becomes "…/x.mp3". The check
                                 // lowercases the extension, but Replace uses the original casing,
                                 // so only the first matching substring is swapped.
-                                if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
+                                if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u", "" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
                                 {
                                     mUrl = new Uri(MediaPlayUrl.Replace(System.IO.Path.GetExtension(MediaPlayUrl), ".mp3"), UriKind.RelativeOrAbsolute);
                                 }
@@ -1415,7 +1427,7 @@ namespace RalriRel
                         {
                             if (IsClosePlayer) return;
                             var mUrl = new Uri(MediaPlayUrl, UriKind.RelativeOrAbsolute);
-                            if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
+                            if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u", "" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
                             {
                                 mUrl = new Uri(MediaPlayUrl.Replace(System.IO.Path.GetExtension(MediaPlayUrl), ".mp3"), UriKind.RelativeOrAbsolute);
                             }
@@ -1427,7 +1439,7 @@ namespace RalriRel
                     else
                     {
                         var mUrl = new Uri(MediaPlayUrl, UriKind.RelativeOrAbsolute);
-                        if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
+                        if (new[] { ".mp3", ".mp4", ".m3u8", ".m3u", "" }.Contains(System.IO.Path.GetExtension(MediaPlayUrl.ToLower())) == false)
                         {
                             mUrl = new Uri(MediaPlayUrl.Replace(System.IO.Path.GetExtension(MediaPlayUrl), ".mp3"), UriKind.RelativeOrAbsolute);
                         }
@@ -1439,7 +1451,12 @@ namespace RalriRel
             }
             catch (Exception)
             {
-
+                gdOpMask.Visibility = Visibility.Collapsed;
+                // A player being closed cancels the decrypt; that is not a failure to report.
+                if (!IsClosePlayer)
+                {
+                    vm?.NotifyInfo("播放失败");
+                }
             }
         }
 

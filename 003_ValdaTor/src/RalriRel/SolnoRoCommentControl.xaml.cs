@@ -604,8 +604,16 @@ namespace RalriRel
                 // The detail call returns the full reply list. Only replies whose ReplyId is not
                 // already shown are appended, so replies added locally after posting are not
                 // duplicated.
-                if (result?.Data.ReplyList?.Count > 0)
+                if (result?.Data?.ReplyList?.Count > 0)
                 {
+                    // A comment loaded without inline replies has no collection yet; it is created
+                    // and the reply area turned on, as for a first reply.
+                    if (selectedInfo.ReplyList == null)
+                    {
+                        selectedInfo.ReplyList = new BindableCollection<CommentReplyInfoEx>();
+                        selectedInfo.IsExistsReply = true;
+                    }
+
                     RalletraControl.Common.EnumerableExtension.AddRange(selectedInfo.ReplyList, result.Data.ReplyList.Where(p => !selectedInfo.ReplyList.Select(sr => sr.ReplyInfo.ReplyId).Contains(p.ReplyId)).Select(p => new CommentReplyInfoEx
                     {
                         ReplyInfo = p,
@@ -709,7 +717,10 @@ namespace RalriRel
                 var savePath = string.Format("comment/{0}/{1:00}/{2}_{3}_{4}_{5}.jpg",
                DateTime.Now.Year, DateTime.Now.Month, AppConfigDataInfo.UserId, this.CommentId, DateTime.Now.DateTimeToUnixTime(true), CommonHelper.RandomGetCountString(4));
 
-                return await RaldaVel.FileService.ServiceInstance.FileUpload(1, savePath, imageStream);
+                var fileUrl = await RaldaVel.FileService.ServiceInstance.FileUpload(1, savePath, imageStream);
+                imageStream.Dispose();
+
+                return fileUrl;
             }
 
             return null;

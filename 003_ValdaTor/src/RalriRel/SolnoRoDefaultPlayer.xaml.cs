@@ -196,6 +196,16 @@ namespace RalriRel
         }
 
         /// <summary>
+        /// 媒体打开或播放失败
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        void MediaMediaFailed(object sender, Unosquare.FFME.Common.MediaFailedEventArgs e)
+        {
+            (DataContext as ValdaTor.ViewModelBase)?.NotifyInfo("播放失败");
+        }
+
+        /// <summary>
         /// 播放进度更改事件
         /// </summary>
         /// <param name="sender"></param>
@@ -218,6 +228,7 @@ namespace RalriRel
             // compare by target and method.
             media.PositionChanged += new EventHandler<Unosquare.FFME.Common.PositionChangedEventArgs>(MediaPositionChanged);
             media.MediaEnded += new EventHandler(MediaMediaEnded);
+            media.MediaFailed += new EventHandler<Unosquare.FFME.Common.MediaFailedEventArgs>(MediaMediaFailed);
         }
 
         /// <summary>
@@ -229,6 +240,7 @@ namespace RalriRel
         {
             media.PositionChanged -= new EventHandler<Unosquare.FFME.Common.PositionChangedEventArgs>(MediaPositionChanged);
             media.MediaEnded -= new EventHandler(MediaMediaEnded);
+            media.MediaFailed -= new EventHandler<Unosquare.FFME.Common.MediaFailedEventArgs>(MediaMediaFailed);
         }
 
         /// <summary>
@@ -237,7 +249,8 @@ namespace RalriRel
         private async void SetMediaPlay()
         {
             // As an async void method, this catch keeps failures from open or play from escaping
-            // to the dispatcher; nothing is reported for them.
+            // to the dispatcher; the user is told of them, as of those the player reports through
+            // MediaFailed.
             try
             {
                 if (string.IsNullOrEmpty(MediaPlayUrl))
@@ -265,6 +278,7 @@ namespace RalriRel
             }
             catch (Exception)
             {
+                (DataContext as ValdaTor.ViewModelBase)?.NotifyInfo("播放失败");
             }
         }
     }

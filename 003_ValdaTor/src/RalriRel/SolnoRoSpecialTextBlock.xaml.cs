@@ -92,6 +92,8 @@ namespace RalriRel
             }
             else
             {
+                // A second Loaded (e.g. a tab switch) starts again from an empty block.
+                tbText.Inlines.Clear();
                 SetTextBlockText(Text);
             }
         }
@@ -102,9 +104,14 @@ namespace RalriRel
         private void SetOperateList()
         {
             tbText.Inlines.Clear();
-            // Without Text, each item's own text becomes a run in its color. From the second item
-            // on, text that passes ValidateEnglishLetter gets a leading space.
-            if (string.IsNullOrEmpty(Text))
+            // With no operations, the whole Text is shown as one run, as on Loaded. Without Text,
+            // each item's own text becomes a run in its color. From the second item on, text that
+            // passes ValidateEnglishLetter gets a leading space.
+            if (TextOperate.Count() == 0)
+            {
+                SetTextBlockText(Text);
+            }
+            else if (string.IsNullOrEmpty(Text))
             {
                 TextOperate.ForEach((p, i) =>
                 {

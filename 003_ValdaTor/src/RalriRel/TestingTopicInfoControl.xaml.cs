@@ -369,7 +369,8 @@ namespace RalriRel
                     try
                     {
                         // isRecord stops MediaPositionChanged from pausing the learner's recording
-                        // at the question clip's end time. MediaMediaEnded clears it again.
+                        // at the question clip's end time. MediaMediaEnded, a failure here, or the
+                        // next question clip (SetAudioPlay) clears it again.
                         isRecord = true;
                         info.IsCloseAudio = false;
                         await this.media.Open(new Uri(path, UriKind.RelativeOrAbsolute));
@@ -378,6 +379,8 @@ namespace RalriRel
                     }
                     catch (Exception)
                     {
+                        isRecord = false;
+                        this.vm?.NotifyInfo("播放失败");
                     }
                 }
                 else
@@ -543,9 +546,7 @@ namespace RalriRel
                 if (info != null)
                 {
                     info.IsAnswerTopic = true;
-                    // A finished topic is never marked correct here, but Next is still enabled
-                    // through IsFinishTopic.
-                    info.IsCorrect = !info.IsFinishTopic && result.Count(p => p.Item3) == result.Count;
+                    info.IsCorrect = result.Count(p => p.Item3) == result.Count;
                     info.IsShowCorrectAnswer = false;
                     info.IsShowMyAnswer = false;
                     info.IsEnableNextTopic = info.IsFinishTopic || info.IsCorrect || info.RePraciteCount > 1;
@@ -673,6 +674,11 @@ namespace RalriRel
         #region 方式
         private async void TestingTopicInfoControlUnloaded(object sender, RoutedEventArgs e)
         {
+            // The topic timer pauses and the media handlers go while the control is out of the
+            // tree; Loaded starts and adds them again.
+            this.timer?.Stop();
+            this.media.PositionChanged -= MediaPositionChanged;
+            this.media.MediaEnded -= MediaMediaEnded;
             await CloseAudio();
         }
 
@@ -687,6 +693,7 @@ namespace RalriRel
             this.vm = this.DataContext as ViewModelBase;
             this.media.PositionChanged += MediaPositionChanged;
             this.media.MediaEnded += MediaMediaEnded;
+            this.timer?.Start();
         }
 
         private void SetToBottom(FrameworkElement ele)
@@ -750,6 +757,8 @@ namespace RalriRel
             {
                 try
                 {
+                    // The question clip replaces any recording, so its end time applies again.
+                    isRecord = false;
                     info.IsPlayAudio = true;
                     await this.media.Open(new Uri(info.TopicAudioUrl, UriKind.RelativeOrAbsolute));
                     await this.media.Play();

@@ -20,6 +20,10 @@ namespace RalriRel
             DependencyProperty.Register("IsStartErrorStoryboard", typeof(bool), typeof(TopicAnswerStoryboard),
         new PropertyMetadata(false, OnIsStartErrorStoryboardChanged));
 
+        private EventHandler errorCompleted;
+
+        private EventHandler correctCompleted;
+
         public bool IsStartErrorStoryboard
         {
             get { return (bool)GetValue(IsStartErrorStoryboardProperty); }
@@ -57,11 +61,13 @@ namespace RalriRel
                     await ctol.media.Open(ms);
                     // Short pause between opening and playing the sound.
                     await Task.Delay(200);
+                    // A false set while the sound was opening has already closed and hidden it.
+                    if (!ctol.IsStartErrorStoryboard) return;
                     await ctol.media.Play();
-                    // The handler is a new local function on every change, so the -= in the else
-                    // branch cannot detach the one added here; only its own call on completion
-                    // removes it.
-                    sb.Completed += OnStoryboardCompleted;
+                    // The handler is a new local function on every change, so it is kept for the
+                    // else branch of a later change to detach.
+                    ctol.errorCompleted = OnStoryboardCompleted;
+                    sb.Completed += ctol.errorCompleted;
                     sb.Begin();
                 }
                 else
@@ -70,7 +76,7 @@ namespace RalriRel
                     // off silences audio even while the animation is mid-fade.
                     await ctol.media.Close();
                     sb.Stop();
-                    sb.Completed -= OnStoryboardCompleted;
+                    sb.Completed -= ctol.errorCompleted;
                     ctol.Visibility = Visibility.Collapsed;
                 }
             }
@@ -99,15 +105,17 @@ namespace RalriRel
                     var ms = new MediaInputStream(System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/Audio/excellent.mp3", UriKind.RelativeOrAbsolute)).Stream, "local:///SolnoroBaby;component/");
                     await ctol.media.Open(ms);
                     await Task.Delay(200);
+                    if (!ctol.IsStartCorrectStoryboard) return;
                     await ctol.media.Play();
-                    sb.Completed += OnStoryboardCompleted;
+                    ctol.correctCompleted = OnStoryboardCompleted;
+                    sb.Completed += ctol.correctCompleted;
                     sb.Begin();
                 }
                 else
                 {
                     await ctol.media.Close();
                     sb.Stop();
-                    sb.Completed -= OnStoryboardCompleted;
+                    sb.Completed -= ctol.correctCompleted;
                     ctol.Visibility = Visibility.Collapsed;
                 }
             }
