@@ -135,10 +135,11 @@ namespace ValdaTor
 			try
 			{
 				// Marking the exception handled keeps the application running after an unhandled
-				// exception on the UI thread.
+				// exception on the UI thread; the error is appended to error.log in the program folder.
 				e.Handled = true;
-				var err = e.Exception.StackTrace;
+				var err = e.Exception.ToString();
 				err = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}\n{err}";
+				File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "error.log"), err + Environment.NewLine);
 			}
 			catch (Exception)
 			{
@@ -186,7 +187,7 @@ namespace ValdaTor
 					Debugger.Break();
 				}
 			}
-			throw new Exception("Could not locate any instances of service " + service.Name + ".");
+			throw new Exception("Could not locate any instances of service " + (service?.Name ?? key) + ".");
 		}
 
 		protected override IEnumerable<object> GetAllInstances(Type service)

@@ -375,7 +375,7 @@ namespace ValdaTor.ViewModels
                     if (content.IsWantPay)
                     {
                         // 跳转到节目详情集页面
-                        await EventAggregator.PublishOnUIThreadAsync(new ProgramMessageTran { ProgramId = MediaId, IsWantPay = true });
+                        await EventAggregator.PublishOnUIThreadAsync(new ProgramMessageTran { ProgramId = ProgramId, IsWantPay = true });
                         IsClose = true;
                         await BackPage();
                     }
@@ -521,10 +521,11 @@ namespace ValdaTor.ViewModels
                                 if (p.SentenceStartPoint <= 0)
                                 {
                                     var strArr = p.SentenceStartTime.Split('.');
-                                    // Left-pads the part after the first dot to three digits, so
-                                    // "01:02.5" becomes "01:02.005" before it is parsed into
-                                    // milliseconds.
-                                    strArr[1] = strArr[1].PadLeft(3, '0');
+                                    // Left-pads the part after the first dot, if there is one, to
+                                    // three digits, so "01:02.5" becomes "01:02.005" before it is
+                                    // parsed into milliseconds; "01:02" is parsed as it is.
+                                    if (strArr.Length > 1)
+                                        strArr[1] = strArr[1].PadLeft(3, '0');
                                     p.SentenceStartTime = string.Join(".", strArr);
                                     p.SentenceStartPoint = string.IsNullOrEmpty(p.SentenceStartTime) ? 0 : p.SentenceStartTime.ConvertMinSecMilTimeString().TotalMilliseconds;
                                 }

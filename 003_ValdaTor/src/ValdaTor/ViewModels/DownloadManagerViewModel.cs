@@ -487,11 +487,11 @@ namespace ValdaTor.ViewModels
                 }
                 await LoadingOperate(false);
                 // Programs still in the list are the ones skipped for holding the playing lesson,
-                // so the user is told and the prompt state is still cleared by the early return
-                // skipping CancelOperate only.
+                // so the user is told, and the prompt state is cleared before the early return.
                 if (ProgramList?.Count > 0)
                 {
                     NotifyInfo("部分节目有文章正在播放，不能删除");
+                    CancelOperate();
                     return;
                 }
                 SelectedContentOp(0);

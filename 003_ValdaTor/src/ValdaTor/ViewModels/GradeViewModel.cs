@@ -12,7 +12,7 @@ namespace ValdaTor.ViewModels
 {
     public class GradeViewModel : ViewModelBase
     {
-        private int currentGradeIndex;
+        private int currentGradeIndex = -1;
         private BindableCollection<GradeLevelInfo> gradeList;
         private bool isEnableBack;
 
@@ -103,7 +103,7 @@ namespace ValdaTor.ViewModels
 
              });
             // If the response has no data or an empty level list, GradeList stays null and the
-            // current index is left as it was.
+            // current index is left at -1, so nothing is selected.
             if (response.Data?.LevelList?.Count > 0)
             {
                 GradeList = response.Data.LevelList.Select(p => new GradeLevelInfo

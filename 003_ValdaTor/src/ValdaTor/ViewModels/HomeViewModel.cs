@@ -198,13 +198,18 @@ namespace ValdaTor.ViewModels
             await LoadingOperate(true);
             // Base data and the course page load at the same time. The loading mask is cleared
             // only after both finish, even if one of them fails.
-            await Task.WhenAll(new List<Task>()
+            try
             {
-                LoadBaseData(),
-                SpecialTrainingClick(),
-            });
-         
-            await LoadingOperate(false);
+                await Task.WhenAll(new List<Task>()
+                {
+                    LoadBaseData(),
+                    SpecialTrainingClick(),
+                });
+            }
+            finally
+            {
+                await LoadingOperate(false);
+            }
         }
 
 

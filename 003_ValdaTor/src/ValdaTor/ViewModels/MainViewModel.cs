@@ -418,6 +418,7 @@ namespace ValdaTor.ViewModels
             NewPassword = string.Empty;
             ValidateCode = string.Empty;
             CountDownText = "获取验证码";
+            countDownSenconds = 59;
             if (timer != null)
             {
                 timer.Stop();
@@ -654,13 +655,17 @@ namespace ValdaTor.ViewModels
             await LoadingOperate(true, "清理中...");
             try
             {
-                // Any failure is swallowed and "清理完成" is still shown. Because both deletes share
-                // one try, a failure on Temp also skips ImageCache.
-                Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp"), true);
-                Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImageCache"), true);
+                // A folder that is absent is skipped. Because both deletes share one try, a failure
+                // on Temp (e.g. a locked file) also skips ImageCache, and "清理失败" is shown.
+                var tempDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
+                if (Directory.Exists(tempDirectory))
+                    Directory.Delete(tempDirectory, true);
+                var imageDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImageCache");
+                if (Directory.Exists(imageDirectory))
+                    Directory.Delete(imageDirectory, true);
+                NotifyInfo("清理完成");
             }
-            catch (Exception) { }
-            NotifyInfo("清理完成");
+            catch (Exception) { NotifyInfo("清理失败"); }
             await LoadingOperate(false, "");
         }
         /// <summary>
@@ -678,8 +683,10 @@ namespace ValdaTor.ViewModels
                 if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     // The user id is appended so each account gets its own folder under the chosen
-                    // location, e.g. D:\Cache plus user 123 gives D:\Cache\123.
-                    CacheContentPath = Path.Combine(fbd.SelectedPath, AppConfigDataInfo.UserId.ToString());
+                    // location, e.g. D:\Cache plus user 123 gives D:\Cache\123. A chosen folder
+                    // already named after the user (such as the preselected one) is kept as it is.
+                    var userFolder = AppConfigDataInfo.UserId.ToString();
+                    CacheContentPath = Path.GetFileName(fbd.SelectedPath) == userFolder ? fbd.SelectedPath : Path.Combine(fbd.SelectedPath, userFolder);
                 }
             }
         }
@@ -824,7 +831,7 @@ namespace ValdaTor.ViewModels
                 // child rather than to the home screen itself.
                 if (ActiveItem is HomeViewModel model)
                 {
-                    (model.ActiveItem as ViewModelBase).DownloadCompleted(item, e);
+                    (model.ActiveItem as ViewModelBase)?.DownloadCompleted(item, e);
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace ValdaTor.ViewModels
             }
         }
 
-        private int currentGradeIndex;
+        private int currentGradeIndex = -1;
 
         public int CurrentGradeIndex
         {
@@ -186,6 +186,7 @@ namespace ValdaTor.ViewModels
             }
             catch (Exception ex)
             {
+                this.NotifyInfo("退出登录错误,请稍后重试");
             }
             finally
             {
@@ -317,40 +318,50 @@ namespace ValdaTor.ViewModels
             if (dialog.ShowDialog() == true)
             {
                 await this.LoadingOperate(true, "");
-                var stream = ImageHelper.FillImageSize(dialog.FileName, 300, 300);
-                stream.Seek(0, SeekOrigin.Begin);
-                // The user id is padded to 9 digits, so 12345 becomes 000012345.
-                var fullFileName = $"{Math.Abs(AppConfigDataInfo.UserId):d9}";
-                // Using the id from the previous example, the path becomes
-                // data/avatar/000/01/23/45_avatar_big.jpg.
-                var remotePath = "data/avatar/" + fullFileName.Substring(0, 3) + "/" + fullFileName.Substring(3, 2) + "/" + fullFileName.Substring(5, 2) + "/" + fullFileName.Substring(7, 2) + "_avatar_big.jpg";
-                var resImg = await FileService.ServiceInstance.FileUpload(1, remotePath, stream);
-                if (!string.IsNullOrEmpty(resImg))
+                try
                 {
-                    this.NotifyInfo("更换头像成功");
-                    // The local user row and the in-memory copy keep the new image, so a reopened
-                    // personal centre and the next start show it.
-                    var userInfo = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == AppConfigDataInfo.UserId);
-                    if (userInfo != null)
+                    var stream = ImageHelper.FillImageSize(dialog.FileName, 300, 300);
+                    stream.Seek(0, SeekOrigin.Begin);
+                    // The user id is padded to 9 digits, so 12345 becomes 000012345.
+                    var fullFileName = $"{Math.Abs(AppConfigDataInfo.UserId):d9}";
+                    // Using the id from the previous example, the path becomes
+                    // data/avatar/000/01/23/45_avatar_big.jpg.
+                    var remotePath = "data/avatar/" + fullFileName.Substring(0, 3) + "/" + fullFileName.Substring(3, 2) + "/" + fullFileName.Substring(5, 2) + "/" + fullFileName.Substring(7, 2) + "_avatar_big.jpg";
+                    var resImg = await FileService.ServiceInstance.FileUpload(1, remotePath, stream);
+                    if (!string.IsNullOrEmpty(resImg))
                     {
-                        userInfo.UserHeadImage = resImg;
-                        await AppDBContext.Instance.UpdateEntity(userInfo);
-                    }
-                    AppConfigDataInfo.UserHeadImage = resImg;
-                    // The value is set to null first so the binding sees a change even though the
-                    // remote path stays the same, forcing the image to reload.
-                    this.UserHeadImage = null;
-                    this.UserHeadImage = resImg;
+                        this.NotifyInfo("更换头像成功");
+                        // The local user row and the in-memory copy keep the new image, so a reopened
+                        // personal centre and the next start show it.
+                        var userInfo = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == AppConfigDataInfo.UserId);
+                        if (userInfo != null)
+                        {
+                            userInfo.UserHeadImage = resImg;
+                            await AppDBContext.Instance.UpdateEntity(userInfo);
+                        }
+                        AppConfigDataInfo.UserHeadImage = resImg;
+                        // The value is set to null first so the binding sees a change even though the
+                        // remote path stays the same, forcing the image to reload.
+                        this.UserHeadImage = null;
+                        this.UserHeadImage = resImg;
 
-                    // The home header holds its own copy of the avatar and is refreshed the same
-                    // way.
-                    if (this.Parent is HomeViewModel parentModle)
+                        // The home header holds its own copy of the avatar and is refreshed the same
+                        // way.
+                        if (this.Parent is HomeViewModel parentModle)
+                        {
+                            parentModle.UserHeadImage = null;
+                            parentModle.UserHeadImage = resImg;
+                        }
+                    }
+                    else
                     {
-                        parentModle.UserHeadImage = null;
-                        parentModle.UserHeadImage = resImg;
+                        this.NotifyInfo("更换头像失败");
                     }
                 }
-                await this.LoadingOperate(false, "");
+                finally
+                {
+                    await this.LoadingOperate(false, "");
+                }
             }
         }
 

@@ -188,7 +188,7 @@ namespace ValdaTor.ViewModels
                 });
 
                 // The reply is sorted by its text: any mention of the code flags the code field,
-                // otherwise a success reply returns to the last page.
+                // a success reply returns to the last page, and any other reply is shown.
                 if (result.Contains("验证码"))
                 {
                     IsShowCodeError = true;
@@ -199,6 +199,10 @@ namespace ValdaTor.ViewModels
                     // Waits a second so the success notice can be read before the page closes.
                     await Task.Delay(1000);
                     await BackPrePage();
+                }
+                else
+                {
+                    NotifyInfo(string.IsNullOrEmpty(result) ? "找回密码失败" : result);
                 }
             }
         }

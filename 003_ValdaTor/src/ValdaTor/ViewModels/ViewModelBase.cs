@@ -94,8 +94,14 @@ namespace ValdaTor
 		public async Task LoadingDataOperateInfo(Action action,string loadingText= "加载中...",bool isPrimaryBrush=true)
 		{
 			await LoadingOperate(true, loadingText, isPrimaryBrush);
-			action?.Invoke();
-			await LoadingOperate(false);
+			try
+			{
+				action?.Invoke();
+			}
+			finally
+			{
+				await LoadingOperate(false);
+			}
 		}
 
 
@@ -112,8 +118,14 @@ namespace ValdaTor
 			// The task may already be running when passed in. The loading prompt only covers the
 			// time until it finishes.
 			await LoadingOperate(true, loadingText, isPrimaryBrush);
-			await task;
-			await LoadingOperate(false);
+			try
+			{
+				await task;
+			}
+			finally
+			{
+				await LoadingOperate(false);
+			}
 		}
 
 		/// <summary>
@@ -440,18 +452,18 @@ namespace ValdaTor
 
 		private bool isFirst = true;
 		/// <summary>
-		/// OnReLoaded runs only after OnInitializeAsync has cleared isFirst, and its task is not
+		/// OnReLoaded runs on every view-ready after the first, and its task is not
 		/// awaited.
 		/// </summary>
 		protected override void OnViewReady(object view)
 		{
 			if (!isFirst)
 				OnReLoaded();
+			// Cleared at the first view-ready so only later view-ready calls count as reloads.
+			isFirst = false;
 		}
 		protected override Task OnInitializeAsync(System.Threading.CancellationToken cancellationToken)
 		{
-			// Cleared before OnInitialize so later view-ready calls count as reloads.
-			isFirst = false;
 			return OnInitialize();
 		}
 	}
