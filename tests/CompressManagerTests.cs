@@ -10,13 +10,20 @@ namespace NorvoZa.Tests
 {
     public class CompressManagerTests
     {
-        [Fact]
-        public void SevenZipArchiveIsUnpackedWithProgressAndCompletion()
+        /// <summary>Copies a test archive into a new folder of its own; returns its path there.</summary>
+        private static string CopyArchive(string name)
         {
             var dir = Path.Combine(Path.GetTempPath(), "norvoza-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            var archive = Path.Combine(dir, "lesson.7z");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "lesson.7z"), archive);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", name), Path.Combine(dir, name));
+            return Path.Combine(dir, name);
+        }
+
+        [Fact]
+        public void SevenZipArchiveIsUnpackedWithProgressAndCompletion()
+        {
+            var archive = CopyArchive("lesson.7z");
+            var dir = Path.GetDirectoryName(archive);
             var progress = new List<int>();
             object completed = null;
             EventHandler<object> onProgress = (s, e) => progress.Add((((int, string))e).Item1);
@@ -47,10 +54,8 @@ namespace NorvoZa.Tests
         [Fact]
         public void EachEntryOfAPackageIsUnpackedToItsOwnFileAndAFailureReachesTheCaller()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "norvoza-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var archive = Path.Combine(dir, "unit.7z");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "unit.7z"), archive);
+            var archive = CopyArchive("unit.7z");
+            var dir = Path.GetDirectoryName(archive);
             var completions = 0;
             EventHandler<object> onCompleted = (s, e) => completions++;
             CompressManager.Manager.UnCompressComplated += onCompleted;
