@@ -1,6 +1,6 @@
 /*
  * STAND-IN for SolnoRoSecurity.dll, the vendor's native string/file cipher library that
- * QuaroDor.Common (001_ReviewInfo/src/QuaroDor/Common.cs) imports and that no registry serves.
+ * QuaroDor.Common (QuaroDor/Common.cs) imports and that no registry serves.
  * It is NOT the vendor's cipher: it defines a cipher of its own, documented in README.md,
  * so that everything this program encrypts it can decrypt again.
  *
