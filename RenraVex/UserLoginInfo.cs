@@ -74,6 +74,6 @@ namespace RenraVex
         /// 需要加解密才有的
         /// </summary>
         [Newtonsoft.Json.JsonPropertyAttribute("iv")]
-        public string Extend { get; set; }
+        public string DecryptIv { get; set; }
     }
 }
