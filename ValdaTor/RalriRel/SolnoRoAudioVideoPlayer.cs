@@ -61,7 +61,7 @@ namespace RalriRel
 
         private ViewModelBase vm;
 
-        private HttpLoadStream hv;
+        private HttpLoadStream httpLoadStream;
 
         private System.IO.Stream playStream;
 
@@ -139,7 +139,7 @@ namespace RalriRel
 
         public object MediaContent
         {
-            get { return (object)GetValue(MediaContentProperty); }
+            get { return GetValue(MediaContentProperty); }
             set { SetValue(MediaContentProperty, value); }
         }
 
@@ -218,8 +218,7 @@ namespace RalriRel
         /// </summary>
         private static async void OnIsClosePlayerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var newValue = e.NewValue;
-            if (newValue is bool b && b)
+            if (e.NewValue is bool b && b)
             {
                 await (d as SolnoRoAudioVideoPlayer).CloseInfo();
             }
@@ -231,15 +230,14 @@ namespace RalriRel
         /// </summary>
         private static async void OnContentPlayListChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = e.NewValue;
-            if (obj is IEnumerable<PlayerListContentInfo> list && list?.Count() > 0)
+            if (e.NewValue is IEnumerable<PlayerListContentInfo> list && list?.Count() > 0)
             {
-                var dc = d as SolnoRoAudioVideoPlayer;
+                var player = d as SolnoRoAudioVideoPlayer;
                 await Task.Delay(200);
-                dc.lvContentList.ItemsSource = list.ToBindableCollection();
+                player.lvContentList.ItemsSource = list.ToBindableCollection();
                 // Selecting the current MediaId fires ContentListSelectionChanged. That handler
                 // skips items already marked IsPlaying.
-                dc.lvContentList.SelectedIndex = list.FindIndex(p => p.MediaId == dc.MediaId);
+                player.lvContentList.SelectedIndex = list.FindIndex(p => p.MediaId == player.MediaId);
             }
         }
 
@@ -251,8 +249,7 @@ namespace RalriRel
         private static async void OnSentenceStartPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var dp = d as SolnoRoAudioVideoPlayer;
-            var ob = e.NewValue;
-            if (ob is double sPoint && sPoint > -1 && dp.media != null)
+            if (e.NewValue is double sPoint && sPoint > -1 && dp.media != null)
             {
                 // isStartMove blocks PositionChanged while the seek settles, so the old position
                 // cannot advance senIndex past the sentence that was just chosen.
@@ -276,8 +273,8 @@ namespace RalriRel
         private static async void OnMediaPlayUrlChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var dp = d as SolnoRoAudioVideoPlayer;
-            var ob = e.NewValue as string;
-            if (ob != null && !string.IsNullOrEmpty(ob))
+            var url = e.NewValue as string;
+            if (url != null && !string.IsNullOrEmpty(url))
             {
                 // The operation mask covers the controls while loading. The Play state handler,
                 // MediaPlayerFailed or a failed SetMediaPlay hides it again.
@@ -326,8 +323,7 @@ namespace RalriRel
         private static void OnOperateTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var dp = d as SolnoRoAudioVideoPlayer;
-            var value = e.NewValue;
-            if (value is int i)
+            if (e.NewValue is int i)
             {
                 switch (i)
                 {
@@ -372,16 +368,16 @@ namespace RalriRel
         {
             MaskMouseLeftButtonUp(gdOpMask, e);
             var id = MediaId;
-            var ua = await RaldaVel.UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == id);
+            var userArticle = await RaldaVel.UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == id);
             // Any non-zero DownloadStatus counts as already downloaded, and this includes 1
             // (queued).
-            if (ua != null && ua.DownloadStatus != 0)
+            if (userArticle != null && userArticle.DownloadStatus != 0)
             {
                 vm?.NotifyInfo("该文件已下载");
                 return;
             }
-            var df = DownloadFileManager.Manager.DownloadList?.SingleOrDefault(p => p.FileId == MediaId.ToString());
-            if (df == null)
+            var queuedFile = DownloadFileManager.Manager.DownloadList?.SingleOrDefault(p => p.FileId == MediaId.ToString());
+            if (queuedFile == null)
             {
                 // OperateType 3–5 downloads as type 1 into the Audio folder, and the rest as type
                 // 2 into Video. These are the folders SetMediaPlay looks in.
@@ -392,10 +388,10 @@ namespace RalriRel
                     DownloadType = new[] { 3, 4, 5 }.Contains(OperateType) ? 1 : 2,
                     DownloadDirectory = System.IO.Path.Combine(AppConfigDataInfo.DownloadDirectory, new[] { 3, 4, 5 }.Contains(OperateType) ? "Audio" : "Video")
                 });
-                if (ua != null)
+                if (userArticle != null)
                 {
-                    ua.DownloadStatus = 1;
-                    await RaldaVel.UserDBContext.Instance.UpdateEntity<UserAritcleTable>(ua);
+                    userArticle.DownloadStatus = 1;
+                    await RaldaVel.UserDBContext.Instance.UpdateEntity<UserAritcleTable>(userArticle);
                 }
                 // The download manager is started only if it is idle. New items are otherwise
                 // picked up by the manager that is already running.
@@ -673,12 +669,12 @@ namespace RalriRel
                 // same.
                 if (playType == 1)
                 {
-                    var inte = randomPlayIndexList?.FindIndex(p => p == index) ?? -1;
-                    if (inte > -1)
+                    var randomPosition = randomPlayIndexList?.FindIndex(p => p == index) ?? -1;
+                    if (randomPosition > -1)
                     {
                         // The value taken from randomPlayIndexList is a playlist index, not a
                         // position in the random list.
-                        index = inte >= randomPlayIndexList.Count - 1 ? randomPlayIndexList[0] : randomPlayIndexList[++inte];
+                        index = randomPosition >= randomPlayIndexList.Count - 1 ? randomPlayIndexList[0] : randomPlayIndexList[++randomPosition];
                     }
                 }
                 else if (playType == 2)
@@ -1040,12 +1036,12 @@ namespace RalriRel
         /// </summary>
         private async void ContentListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var sId = sender as ListView;
-            if (sId != null && sId.SelectedIndex > -1)
+            var listView = sender as ListView;
+            if (listView != null && listView.SelectedIndex > -1)
             {
                 // Reselecting the item that is already playing does nothing, so it is not
                 // restarted.
-                if (ContentPlayList?.Count() > 0 && !ContentPlayList.ElementAtOrDefault(sId.SelectedIndex).IsPlaying)
+                if (ContentPlayList?.Count() > 0 && !ContentPlayList.ElementAtOrDefault(listView.SelectedIndex).IsPlaying)
                 {
                     if (isSentenceLoop)
                     {
@@ -1053,8 +1049,8 @@ namespace RalriRel
                         SetStateInfo("UnSentenceLoop");
                     }
                     ContentPlayList?.ForEach(p => p.IsPlaying = false);
-                    NextPlayChanged?.Invoke(this, new SolnoroBaseEventArgs { IntValue = ContentPlayList.ElementAtOrDefault(sId.SelectedIndex).MediaId });
-                    ContentPlayList.ElementAtOrDefault(sId.SelectedIndex).IsPlaying = true;
+                    NextPlayChanged?.Invoke(this, new SolnoroBaseEventArgs { IntValue = ContentPlayList.ElementAtOrDefault(listView.SelectedIndex).MediaId });
+                    ContentPlayList.ElementAtOrDefault(listView.SelectedIndex).IsPlaying = true;
                 }
             }
             MaskMouseLeftButtonUp(gdOpMask, null);
@@ -1090,7 +1086,7 @@ namespace RalriRel
         /// 是否鼠标位置改变
         /// </summary>
         /// <returns></returns>
-        private bool HaveUsedTo()
+        private bool IsMouseMoved()
         {
             var p = Common.GetMousePoint();
             if (p == mousePosition)
@@ -1124,7 +1120,7 @@ namespace RalriRel
                 {
                     cursorTimer = CommonHelper.CreateTimeKeeping(async () =>
                     {
-                        if (HaveUsedTo())
+                        if (IsMouseMoved())
                         {
                             checkCount = 0;
                             if (isFull && !isShowTopBottom && isHide)
@@ -1248,13 +1244,13 @@ namespace RalriRel
                 RemoveControlEvent();
                 playStream?.Close();
                 playStream = null;
-                if (hv != null)
+                if (httpLoadStream != null)
                 {
-                    hv.CloseStream();
-                    hv.DownloadProgressChanged -= DownloadProgressChanged;
+                    httpLoadStream.CloseStream();
+                    httpLoadStream.DownloadProgressChanged -= DownloadProgressChanged;
                 }
                 await vm?.EventAggregator.PublishOnUIThreadAsync(new HomeMessageTran { MessageType = HomeMessageType.IsPlayAudioStoryboard });
-                var gcMemory = GC.GetTotalMemory(true);
+                GC.GetTotalMemory(true);
             }
             catch (Exception)
             {
@@ -1329,10 +1325,10 @@ namespace RalriRel
                 // handler is detached.
                 playStream?.Close();
                 playStream = null;
-                if (hv != null)
+                if (httpLoadStream != null)
                 {
-                    hv.CloseStream();
-                    hv.DownloadProgressChanged -= DownloadProgressChanged;
+                    httpLoadStream.CloseStream();
+                    httpLoadStream.DownloadProgressChanged -= DownloadProgressChanged;
                 }
                 // Resets the sentence cursor so sentence tracking in PositionChanged starts again
                 // from the first time code of the new lesson.
@@ -1389,13 +1385,13 @@ namespace RalriRel
                         if (new[] { MediaPlaybackState.Close, MediaPlaybackState.Stop }.Contains(media.MediaState) && isMediaDecry)
                         {
                             if (IsClosePlayer) return;
-                            // hv is kept in a field so CloseInfo, or the next SetMediaPlay, can close
-                            // its stream and detach DownloadProgressChanged.
-                            hv = await HttpLoadStream.CreateHttpVideo(MediaPlayUrl);
-                            hv.DownloadProgressChanged += DownloadProgressChanged;
-                            playStream = await hv.GetMediaStream();
-                            // A null stream from hv falls back to opening the URL directly, using
-                            // the same extension rule as the other branches.
+                            // httpLoadStream is kept in a field so CloseInfo, or the next
+                            // SetMediaPlay, can close its stream and detach DownloadProgressChanged.
+                            httpLoadStream = await HttpLoadStream.CreateHttpVideo(MediaPlayUrl);
+                            httpLoadStream.DownloadProgressChanged += DownloadProgressChanged;
+                            playStream = await httpLoadStream.GetMediaStream();
+                            // A null stream from httpLoadStream falls back to opening the URL
+                            // directly, using the same extension rule as the other branches.
                             if (playStream != null)
                             {
                                 // The stream is rewound to the start before FFME reads it.
