@@ -113,7 +113,7 @@ namespace RalriRel
 
         public object HeaderContent
         {
-            get { return (object)GetValue(HeaderContentProperty); }
+            get { return GetValue(HeaderContentProperty); }
             set { SetValue(HeaderContentProperty, value); }
         }
         public static readonly DependencyProperty HeaderContentProperty =
@@ -155,17 +155,17 @@ namespace RalriRel
         {
             if ((bool)e.NewValue == true)
             {
-                var cls = d as SolnoRoCommentControl;
+                var control = d as SolnoRoCommentControl;
                 // Score and description follow IsShowScore, and the picture slots follow
                 // IsShowUploadImage. These values are read once, at the moment the panel is
                 // opened.
-                cls.gdScore.Visibility = cls.IsShowScore ? Visibility.Visible : Visibility.Collapsed;
-                cls.tbDesc.Visibility = cls.IsShowScore ? Visibility.Visible : Visibility.Collapsed;
-                cls.spUpImg.Visibility = cls.IsShowUploadImage ? Visibility.Visible : Visibility.Collapsed;
+                control.gdScore.Visibility = control.IsShowScore ? Visibility.Visible : Visibility.Collapsed;
+                control.tbDesc.Visibility = control.IsShowScore ? Visibility.Visible : Visibility.Collapsed;
+                control.spUpImg.Visibility = control.IsShowUploadImage ? Visibility.Visible : Visibility.Collapsed;
 
-                cls.cmtTitle.Text = "发表评论";
-                cls.txtCmtContent.Placeholder = cls.CommentWatermark;
-                cls.gdWriteComment.Visibility = Visibility.Visible;
+                control.cmtTitle.Text = "发表评论";
+                control.txtCmtContent.Placeholder = control.CommentWatermark;
+                control.gdWriteComment.Visibility = Visibility.Visible;
             }
         }
         #endregion

@@ -139,7 +139,7 @@ namespace RalriRel
             // Ranges without a color use this default, while plain text falls back to the
             // control's Foreground.
             string defaultColor = "#FF0099FF";
-            Run cc = new Run()
+            Run run = new Run()
             {
                 Foreground = new SolidColorBrush(string.IsNullOrEmpty(color) ? defaultColor.StringToHexStringToColor() : color.StringToHexStringToColor())
             };
@@ -147,17 +147,17 @@ namespace RalriRel
             if (pos > 0)
             {
                 SetTextBlockText(text.Substring(0, pos));
-                cc.Text = text.Substring(pos, length);
+                run.Text = text.Substring(pos, length);
             }
             else
             {
-                cc.Text = text.Substring(0, length);
+                run.Text = text.Substring(0, length);
             }
             if (isBold)
             {
-                cc.FontWeight = FontWeights.Bold;
+                run.FontWeight = FontWeights.Bold;
             }
-            tbText.Inlines.Add(cc);
+            tbText.Inlines.Add(run);
         }
 
         /// <summary>
@@ -167,13 +167,13 @@ namespace RalriRel
         /// <param name="color"></param>
         private void SetTextBlockText(string text, string color = "")
         {
-            InlineCollection link = tbText.Inlines;
+            InlineCollection inlines = tbText.Inlines;
             Run run = new Run
             {
                 Text = text,
                 Foreground = string.IsNullOrEmpty(color) ? Foreground : new SolidColorBrush(color.StringToHexStringToColor())
             };
-            link.Add(run);
+            inlines.Add(run);
         }
     }
 }

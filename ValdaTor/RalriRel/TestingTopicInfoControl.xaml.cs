@@ -133,11 +133,11 @@ namespace RalriRel
                 // error-review mode shows the carousel's switch buttons so the learner can browse.
                 // Otherwise the last topic is selected and NextTopicClick is called, which ends
                 // the test at once and raises TestingTopicCompleted.
-                var num = list?.FindIndex(p => !p.IsAnswerTopic) ?? -1;
+                var index = list?.FindIndex(p => !p.IsAnswerTopic) ?? -1;
 
-                if (num > -1)
+                if (index > -1)
                 {
-                    control.fvList.SelectedIndex = num;
+                    control.fvList.SelectedIndex = index;
                     control.tbTime.Visibility = control.IsUseKeepTime ? Visibility.Visible : Visibility.Collapsed;
                 }
                 else
@@ -272,20 +272,20 @@ namespace RalriRel
                     case 9:
                     case 20:
                         info.IsShowAudioIcon = true;
-                        var str = info.MyTopicAnswer;
+                        var myAnswer = info.MyTopicAnswer;
                         // The answer is blanked and then put back so that the property changes
                         // twice. Setting it straight back to the same string may raise no change,
                         // and the bound view would not rebuild its answer display.
                         info.MyTopicAnswer = "";
-                        info.MyTopicAnswer = str;
+                        info.MyTopicAnswer = myAnswer;
                         break;
                     case 5:
-                        var str1 = info.TopicAnswer;
+                        var answer = info.TopicAnswer;
                         // Set to null and back so that a control bound to TopicAnswer sees a
                         // change and reloads the answer, even though the final value is the same
                         // string.
                         info.TopicAnswer = null;
-                        info.TopicAnswer = str1;
+                        info.TopicAnswer = answer;
                         break;
                     default:
                         break;
@@ -296,10 +296,10 @@ namespace RalriRel
                     await SetAudioPlay(info);
                 }
 
-                var bd = (sender as SCButton).GetParentByType<Grid>("gdTopic");
-                if (bd != null)
+                var topicGrid = (sender as SCButton).GetParentByType<Grid>("gdTopic");
+                if (topicGrid != null)
                 {
-                    var scv = bd.GetFirstLogicalChildByType<SCScrollViewer>(true, "scvRoot");
+                    var scv = topicGrid.GetFirstLogicalChildByType<SCScrollViewer>(true, "scvRoot");
 
                     if (scv != null)
                     {
@@ -399,14 +399,13 @@ namespace RalriRel
                 await vm?.LoadingOperate(true, "计算分值中...", true);
             }
             double score = 0;
-            var bd = (sender as RecordReviewControl).DataContext;
 
-            if (bd is TestingTopicInfo info)
+            if ((sender as RecordReviewControl).DataContext is TestingTopicInfo info)
             {
                 if (!info.IsFinishTopic)
                 {
-                    var score_info = await ReviewManager.ReviewDataResult((ReviewType)1, AppConfigDataInfo.ReviewEngine, AppConfigDataInfo.UserId.ToString(), info.TopicAnswer, $"{info.RecordPath}.wav");
-                    score = score_info?.ResultInfo?.TotalScore ?? 0;
+                    var reviewResult = await ReviewManager.ReviewDataResult(ReviewType.Sentence, AppConfigDataInfo.ReviewEngine, AppConfigDataInfo.UserId.ToString(), info.TopicAnswer, $"{info.RecordPath}.wav");
+                    score = reviewResult?.ResultInfo?.TotalScore ?? 0;
                 }
 
                 if (!IsErrorTopic)
@@ -592,9 +591,7 @@ namespace RalriRel
 
         private async void ChoiceResultCompleted(object sender, ChoiceResultEventArgs e)
         {
-            var bd = (sender as ChoiceTopicControl).DataContext;
-
-            if (bd is TestingTopicInfo info)
+            if ((sender as ChoiceTopicControl).DataContext is TestingTopicInfo info)
             {
                 // For topic type 22 the question audio keeps playing after a choice is made.
                 if (info.TopicType != 22)

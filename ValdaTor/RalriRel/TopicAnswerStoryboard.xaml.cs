@@ -41,43 +41,43 @@ namespace RalriRel
             // Both values are handled: true shows and plays, false stops and hides.
             if (e.NewValue is bool isStartStoryBoard)
             {
-                var ctol = d as TopicAnswerStoryboard;
-                var sb = ctol.Resources["AnswerErrorStoryboard"] as Storyboard;
+                var control = d as TopicAnswerStoryboard;
+                var sb = control.Resources["AnswerErrorStoryboard"] as Storyboard;
 
                 void OnStoryboardCompleted(object s, EventArgs args)
                 {
                     sb.Completed -= OnStoryboardCompleted;
                     // Hides the overlay once the animation has faded in and back out, about two
                     // seconds with AutoReverse.
-                    ctol.Visibility = Visibility.Collapsed;
+                    control.Visibility = Visibility.Collapsed;
                 }
 
                 if (isStartStoryBoard)
                 {
-                    ctol.Visibility = Visibility.Visible;
+                    control.Visibility = Visibility.Visible;
                     // The sound is read from the embedded application resource each time the flag
                     // turns true.
                     var ms = new MediaInputStream(System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/Audio/tryagain.mp3", UriKind.RelativeOrAbsolute)).Stream, "local:///SolnoroBaby;component/");
-                    await ctol.media.Open(ms);
+                    await control.media.Open(ms);
                     // Short pause between opening and playing the sound.
                     await Task.Delay(200);
                     // A false set while the sound was opening has already closed and hidden it.
-                    if (!ctol.IsStartErrorStoryboard) return;
-                    await ctol.media.Play();
+                    if (!control.IsStartErrorStoryboard) return;
+                    await control.media.Play();
                     // The handler is a new local function on every change, so it is kept for the
                     // else branch of a later change to detach.
-                    ctol.errorCompleted = OnStoryboardCompleted;
-                    sb.Completed += ctol.errorCompleted;
+                    control.errorCompleted = OnStoryboardCompleted;
+                    sb.Completed += control.errorCompleted;
                     sb.Begin();
                 }
                 else
                 {
                     // The sound is closed before the storyboard is stopped, so turning the flag
                     // off silences audio even while the animation is mid-fade.
-                    await ctol.media.Close();
+                    await control.media.Close();
                     sb.Stop();
-                    sb.Completed -= ctol.errorCompleted;
-                    ctol.Visibility = Visibility.Collapsed;
+                    sb.Completed -= control.errorCompleted;
+                    control.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -86,37 +86,37 @@ namespace RalriRel
         {
             if (e.NewValue is bool isStartStoryBoard)
             {
-                var ctol = d as TopicAnswerStoryboard;
-                var sb = ctol.Resources["AnswerCorrectStoryboard"] as Storyboard;
+                var control = d as TopicAnswerStoryboard;
+                var sb = control.Resources["AnswerCorrectStoryboard"] as Storyboard;
 
                 void OnStoryboardCompleted(object s, EventArgs args)
                 {
                     sb.Completed -= OnStoryboardCompleted;
-                    ctol.Visibility = Visibility.Collapsed;
+                    control.Visibility = Visibility.Collapsed;
                 }
 
                 if (isStartStoryBoard)
                 {
-                    ctol.Visibility = Visibility.Visible;
+                    control.Visibility = Visibility.Visible;
                     // Margin is a quarter of the current width on every side, e.g. 400 wide gives
                     // 100, leaving the image at most 200 wide; recomputed here because the size
                     // may have changed since Loaded.
-                    ctol.imgCorrect.Margin = new Thickness(ctol.ActualWidth / 4);
+                    control.imgCorrect.Margin = new Thickness(control.ActualWidth / 4);
                     var ms = new MediaInputStream(System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/Audio/excellent.mp3", UriKind.RelativeOrAbsolute)).Stream, "local:///SolnoroBaby;component/");
-                    await ctol.media.Open(ms);
+                    await control.media.Open(ms);
                     await Task.Delay(200);
-                    if (!ctol.IsStartCorrectStoryboard) return;
-                    await ctol.media.Play();
-                    ctol.correctCompleted = OnStoryboardCompleted;
-                    sb.Completed += ctol.correctCompleted;
+                    if (!control.IsStartCorrectStoryboard) return;
+                    await control.media.Play();
+                    control.correctCompleted = OnStoryboardCompleted;
+                    sb.Completed += control.correctCompleted;
                     sb.Begin();
                 }
                 else
                 {
-                    await ctol.media.Close();
+                    await control.media.Close();
                     sb.Stop();
-                    sb.Completed -= ctol.correctCompleted;
-                    ctol.Visibility = Visibility.Collapsed;
+                    sb.Completed -= control.correctCompleted;
+                    control.Visibility = Visibility.Collapsed;
                 }
             }
         }
