@@ -43,7 +43,7 @@ namespace NorvoZa.ViewModels
         /// <summary>
         /// 使用时间
         /// </summary>
-        int uTime;
+        int usedTime;
 
         /// <summary>
         /// 是否显示退出提示
@@ -154,9 +154,9 @@ namespace NorvoZa.ViewModels
         public async Task QuitSave()
         {
             // Adds the seconds since the last addition to the time restored from storage.
-            uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+            usedTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
             dtCurrent = DateTime.Now;
-            await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+            await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
             await SaveContentInfo(TopicInfoList,saveTopicName);
             await BackPageOperate();
         }
@@ -193,7 +193,7 @@ namespace NorvoZa.ViewModels
             TopicResultList.Clear();
             TopicInfoList.Clear();
             // A new attempt also starts its used time from zero.
-            uTime = 0;
+            usedTime = 0;
             dtCurrent = DateTime.Now;
             await DeleteContentData(saveTopicName + "_UseTime");
             await DeleteContentData(saveTopicName);
@@ -242,31 +242,31 @@ namespace NorvoZa.ViewModels
             // log.
             if (TopicInfoList.Count(p => !p.IsFinishTopic) > 0)
             {
-                uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+                usedTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
                 dtCurrent = DateTime.Now;
                 await LoadingOperate(true, "计算中...",true);
                 // Earlier logs that failed to send stay in storage and go out together with this
                 // one; the stored list is cleared only after the server accepts them.
-                List<ReciteLessonLogInfo> lstrslog = await GetContentInfo<List<ReciteLessonLogInfo>>("ReciteLessonLogList");
-                if (lstrslog == null)
+                List<ReciteLessonLogInfo> logList = await GetContentInfo<List<ReciteLessonLogInfo>>("ReciteLessonLogList");
+                if (logList == null)
                 {
-                    lstrslog = new List<ReciteLessonLogInfo>();
+                    logList = new List<ReciteLessonLogInfo>();
                 }
-                lstrslog.Add(new ReciteLessonLogInfo
+                logList.Add(new ReciteLessonLogInfo
                 {
                     BookId = AppConfigDataInfo.CourseId,
                     UnitId = UnitId,
                     ChapterId = ChapterId,
                     Score = (int)Score,
-                    UsedTime = uTime,
+                    UsedTime = usedTime,
                     Timestamp = DateTime.Now.DateTimeToUnixTime(true)
                 });
-                bool isSucc = await CourseService.ServiceInstance.SubmitCourseReciteLessonLog(lstrslog);
+                bool isSucc = await CourseService.ServiceInstance.SubmitCourseReciteLessonLog(logList);
                 if (isSucc)
                 {
-                    lstrslog = null;
+                    logList = null;
                     await DeleteContentData("ReciteLessonLogList");
-                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+                    await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
                     TopicInfoList.ForEach(p =>
                     {
                         p.IsFinishTopic = true;
@@ -274,8 +274,8 @@ namespace NorvoZa.ViewModels
                 }
                 else
                 {
-                    await SaveContentInfo(lstrslog, "ReciteLessonLogList");
-                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+                    await SaveContentInfo(logList, "ReciteLessonLogList");
+                    await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
                 }
                 await LoadingOperate(false, "",true);
             }
@@ -306,23 +306,22 @@ namespace NorvoZa.ViewModels
             // The three ids are joined with separators, so course 1, unit 23, chapter 4 and
             // course 12, unit 3, chapter 4 keep their saved progress apart.
             saveTopicName = string.Format("ReciteLessonTopic_{0}_{1}_{2}", AppConfigDataInfo.CourseId, UnitId, ChapterId);
-            uTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
+            usedTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
             await LoadingDataOperateInfo(LoadLessonList(), "加载中...", true);
         }
 
         private async Task LoadLessonList()
         {
-            var lstLearnNew = await GetContentInfo<List<TestingTopicInfo>>(saveTopicName);
-            List<TestingTopicInfo> topicinfo = lstLearnNew;
-            var csubmit = await DataHandle(() => CourseService.ServiceInstance.GetCourseReciteLessonInfoList(ChapterId), true);
-            if (csubmit?.Data?.Count > 0)
+            List<TestingTopicInfo> topicinfo = await GetContentInfo<List<TestingTopicInfo>>(saveTopicName);
+            var response = await DataHandle(() => CourseService.ServiceInstance.GetCourseReciteLessonInfoList(ChapterId), true);
+            if (response?.Data?.Count > 0)
             {
                 if (topicinfo == null)
                 {
                     topicinfo = new List<TestingTopicInfo>();
                 }
 
-                csubmit.Data.ForEach(p =>
+                response.Data.ForEach(p =>
                 {
                     // Reuses the saved topic with the same sentence id so earlier answers survive;
                     // SingleOrDefault throws if storage holds that id twice.

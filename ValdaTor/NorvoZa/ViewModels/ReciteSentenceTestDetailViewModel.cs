@@ -20,7 +20,7 @@ namespace NorvoZa.ViewModels
         private string saveTopicName;
         /// <summary>
         /// Start of the current timing span; QuitSave and TestingFinished add the seconds since
-        /// this moment to uTime.
+        /// this moment to usedTime.
         /// </summary>
         private DateTime dtCurrent = DateTime.Now;
         private bool isReviewTopic;
@@ -29,7 +29,7 @@ namespace NorvoZa.ViewModels
         /// Seconds spent on this chapter's current attempt, restored from the "_UseTime" entry so
         /// time accumulates across visits; a reset starts it again from zero.
         /// </summary>
-        private int uTime;
+        private int usedTime;
 
         private bool isShowFillDesc;
         public bool IsShowFillDesc
@@ -100,9 +100,9 @@ namespace NorvoZa.ViewModels
         {
             // Elapsed time is added before saving so that reopening the chapter resumes the
             // running total instead of restarting it.
-            uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+            usedTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
             dtCurrent = DateTime.Now;
-            await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+            await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
             await SaveContentInfo(TopicInfoList, saveTopicName);
             await BackPageOperate();
         }
@@ -133,7 +133,7 @@ namespace NorvoZa.ViewModels
             TopicResultList.Clear();
             TopicInfoList.Clear();
             // A new attempt also starts its used time from zero.
-            uTime = 0;
+            usedTime = 0;
             dtCurrent = DateTime.Now;
             await DeleteContentData(saveTopicName + "_UseTime");
             // Deleting the stored topics makes LoadSentenceList rebuild fresh topics from the
@@ -181,41 +181,41 @@ namespace NorvoZa.ViewModels
             // twice.
             if (TopicInfoList.Count(p => !p.IsFinishTopic) > 0)
             {
-                uTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
+                usedTime += (int)(DateTime.Now - dtCurrent).TotalSeconds;
                 dtCurrent = DateTime.Now;
                 await LoadingOperate(true, "计算中...", true);
 
                 // Logs from earlier failed uploads stay in storage and are sent again together
                 // with this one.
-                var result = await GetContentInfo<List<ReciteSentenceLogInfo>>("ReciteSentenceLogList");
-                if (result == null)
-                    result = new List<ReciteSentenceLogInfo>();
+                var logList = await GetContentInfo<List<ReciteSentenceLogInfo>>("ReciteSentenceLogList");
+                if (logList == null)
+                    logList = new List<ReciteSentenceLogInfo>();
 
-                result.Add(new ReciteSentenceLogInfo
+                logList.Add(new ReciteSentenceLogInfo
                 {
                     BookId = AppConfigDataInfo.CourseId,
                     UnitId = UnitId,
                     ChapterId = ChapterId,
                     Score = (int)Score,
-                    UsedTime = uTime,
+                    UsedTime = usedTime,
                     Timestamp = DateTime.Now.DateTimeToUnixTime(true)
                 });
 
-                if (await CourseService.ServiceInstance.SubmitCourseReciteSentenceLog(result))
+                if (await CourseService.ServiceInstance.SubmitCourseReciteSentenceLog(logList))
                 {
                     // After a successful submit the stored log list is deleted so the same
                     // entries are not sent again.
-                    result = null;
+                    logList = null;
                     await DeleteContentData("ReciteSentenceLogList");
-                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+                    await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
 
                     TopicInfoList.ForEach(p => p.IsFinishTopic = true);
                 }
                 else
                 {
                     // A failed upload keeps the logs, this one included, for the next submit.
-                    await SaveContentInfo(result, "ReciteSentenceLogList");
-                    await SaveContentInfo(uTime, saveTopicName + "_UseTime");
+                    await SaveContentInfo(logList, "ReciteSentenceLogList");
+                    await SaveContentInfo(usedTime, saveTopicName + "_UseTime");
                 }
 
                 await LoadingOperate(false, "", true);
@@ -245,7 +245,7 @@ namespace NorvoZa.ViewModels
             // Ids are joined with separators, so course 1 unit 12 chapter 3 and course 11 unit 2
             // chapter 3 give "ReciteSentenceTopic_1_12_3" and "ReciteSentenceTopic_11_2_3".
             saveTopicName = $"ReciteSentenceTopic_{AppConfigDataInfo.CourseId}_{UnitId}_{ChapterId}";
-            uTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
+            usedTime = await GetContentInfo<int>(saveTopicName + "_UseTime");
 
             await LoadingDataOperateInfo(LoadSentenceList(), "加载中...", true);
         }
@@ -254,8 +254,7 @@ namespace NorvoZa.ViewModels
         {
             // Stored topics carry earlier answers; below, server data refreshes their content but
             // keeps the matching objects.
-            var result = await GetContentInfo<List<TestingTopicInfo>>(saveTopicName);
-            var topicList = result;
+            var topicList = await GetContentInfo<List<TestingTopicInfo>>(saveTopicName);
 
             var respData = await DataHandle(() => CourseService.ServiceInstance.GetCourseReciteSentenceInfoList(ChapterId), true);
             if (respData?.Data?.Count > 0)

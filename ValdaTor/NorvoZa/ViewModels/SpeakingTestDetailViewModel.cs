@@ -21,14 +21,14 @@ namespace NorvoZa.ViewModels
     {
         /// <summary>
         /// Seconds already spent on this chapter, read from storage in SetSentenceList;
-        /// GenerationWork adds the time since cTime to it.
+        /// GenerationWork adds the time since createdTime to it.
         /// </summary>
         int usedTime = 0;
         /// <summary>
         /// Set when the view model is built, so the session time counts from screen creation rather
         /// than from the first recording.
         /// </summary>
-        readonly DateTime cTime = DateTime.Now;
+        readonly DateTime createdTime = DateTime.Now;
 
         /// <summary>
         /// 是否将用时保存在数据库
@@ -90,13 +90,13 @@ namespace NorvoZa.ViewModels
                   {
                       // Each recording is converted to MP3 in memory, and the result is keyed by a
                       // path built from the year, book, user, sentence and fileCode.
-                      var ostr = new System.IO.MemoryStream();
-                      MediaOperate.OperateInstance.WavToMp3Stream(p.RecordPath + ".wav", ostr);
+                      var mp3Stream = new System.IO.MemoryStream();
+                      MediaOperate.OperateInstance.WavToMp3Stream(p.RecordPath + ".wav", mp3Stream);
                       // The conversion leaves the stream positioned at its end, so it is rewound
                       // or the upload would read nothing.
-                      ostr.Seek(0, System.IO.SeekOrigin.Begin);
+                      mp3Stream.Seek(0, System.IO.SeekOrigin.Begin);
                       return new KeyValuePair<string, System.IO.Stream>(
-                               $"book/zx/{DateTime.Now.Year}/{BookId}/{AppConfigDataInfo.UserId}_{p.SentenceId}_{fileCode}.mp3", ostr);
+                               $"book/zx/{DateTime.Now.Year}/{BookId}/{AppConfigDataInfo.UserId}_{p.SentenceId}_{fileCode}.mp3", mp3Stream);
                   })
                   .ToDictionary(x => x.Key, x => x.Value)
                   );
@@ -105,7 +105,7 @@ namespace NorvoZa.ViewModels
             if (voiceUrlList?.Count == SentenceList.Count)
             {
                 //上传成绩情况
-                var tSenList = new List<SpeakScoreResultInfo>();
+                var sentenceResults = new List<SpeakScoreResultInfo>();
                 // Each total is divided by the full sentence count, so a sentence with no stored
                 // result counts as zero. For example, 80, 90 and a missing result average to 170 /
                 // 3 = 56.67, which ChinaRound turns into 57.
@@ -123,7 +123,7 @@ namespace NorvoZa.ViewModels
                         tAccuracy += info.ResultInfo.Pronunciation;
                         tFluency += info.ResultInfo.Fluency;
                         tIntegrity += info.ResultInfo.Integrity;
-                        tSenList.Add(new SpeakScoreResultInfo
+                        sentenceResults.Add(new SpeakScoreResultInfo
                         {
                             SentenceId = item.SentenceId,
                             SentenceEnglish = item.SentenceEnglish,
@@ -161,14 +161,14 @@ namespace NorvoZa.ViewModels
                                     BookId = BookId,
                                     UnitId = UnitId,
                                     ChapterId = ChapterId,
-                                    UsedTime =usedTime +(int)(DateTime.Now-cTime).TotalSeconds,
+                                    UsedTime =usedTime +(int)(DateTime.Now-createdTime).TotalSeconds,
                                     Point=(int)tScore.ChinaRound(),
                                     Accuracy=(int)tAccuracy.ChinaRound(),
                                     Fluency=(int)tFluency.ChinaRound(),
                                     Integrity=(int)tIntegrity.ChinaRound(),
                                     FileCode=fileCode,
                                     Time=DateTime.Now.DateTimeToUnixTime(true),
-                                    SentenceList=tSenList,
+                                    SentenceList=sentenceResults,
                                 },
                             },
                         }
@@ -307,10 +307,10 @@ namespace NorvoZa.ViewModels
                 await LoadingOperate(false);
 
                 //启用下一个句子
-                var temp = SentenceList.FirstOrDefault(p => !p.IsEnableTest || !p.IsShowScore);
-                if (temp != null)
+                var nextSentence = SentenceList.FirstOrDefault(p => !p.IsEnableTest || !p.IsShowScore);
+                if (nextSentence != null)
                 {
-                    temp.IsEnableTest = true;
+                    nextSentence.IsEnableTest = true;
                 }
 
                 // Moves to the next sentence automatically only on a pass (60 or more). A lower
@@ -477,7 +477,7 @@ namespace NorvoZa.ViewModels
             CloseAudio(true);
 
             if (isSaveTime)
-                await SaveContentInfo(usedTime + (int)(DateTime.Now - cTime).TotalSeconds, $"SpokenTime{BookId}{UnitId}{ChapterId}");
+                await SaveContentInfo(usedTime + (int)(DateTime.Now - createdTime).TotalSeconds, $"SpokenTime{BookId}{UnitId}{ChapterId}");
 
             await base.BackPageOperate();
         }
@@ -609,7 +609,7 @@ namespace NorvoZa.ViewModels
                 return null;
             }
 
-            var wList = new List<string>();
+            var matchedWords = new List<string>();
 
             var arr = CommonHelper.ReplaceAssignFormatString(sen, suportHyphen: true).Split(new string[] { " " }, StringSplitOptions.None);
             if (arr == null)
@@ -617,23 +617,23 @@ namespace NorvoZa.ViewModels
                 return null;
             }
 
-            // wList counts how many times each word has already been matched, so a repeated word
-            // takes the next matching scored entry. In "the cat and the dog", the second "the"
-            // uses the second scored "the".
+            // matchedWords counts how many times each word has already been matched, so a
+            // repeated word takes the next matching scored entry. In "the cat and the dog", the
+            // second "the" uses the second scored "the".
             var temp = arr.Where(p=>!String.IsNullOrEmpty(p)).Select((p, index) =>
             {
                 //判断是否是单词
                 var isLetter = CommonHelper.ValidateEnglishLetter(p);
 
                 //出现次数
-                var count = wList.Count(w => w == p.Trim().ToLower());
+                var count = matchedWords.Count(w => w == p.Trim().ToLower());
 
-                var temp = wordList?.Where(w => CommonHelper.ReplaceAssignFormatString(w.Word).Trim().ToLower() == p.Trim().ToLower());
+                var scoredWords = wordList?.Where(w => CommonHelper.ReplaceAssignFormatString(w.Word).Trim().ToLower() == p.Trim().ToLower());
                 // A word is counted only when it has a scored match, which keeps later occurrences
                 // aligned with the scored entries.
-                if (temp != null && temp.Count() > 0)
+                if (scoredWords != null && scoredWords.Count() > 0)
                 {
-                    wList.Add(p.Trim().ToLower());
+                    matchedWords.Add(p.Trim().ToLower());
                 }
 
                 // Letter tokens score green at 60 or more, and red when below 60 or when no scored
@@ -642,7 +642,7 @@ namespace NorvoZa.ViewModels
                 return new TextOperateInfo
                 {
                     Text = p,
-                    TextColor = wordList != null && isLetter ? temp?.ElementAtOrDefault(count)?.ScoreInfo?.Overall >= 60 ? "#FF0BA95C" : "#FFFF3300" : "",
+                    TextColor = wordList != null && isLetter ? scoredWords?.ElementAtOrDefault(count)?.ScoreInfo?.Overall >= 60 ? "#FF0BA95C" : "#FFFF3300" : "",
                 };
             })?.ToList();
             if (temp == null)
@@ -694,8 +694,7 @@ namespace NorvoZa.ViewModels
                 IsCanGenerationWork = SentenceList.FirstOrDefault(p => !p.IsShowScore) == null;
 
                 //获取花费时间
-                var time = await GetContentInfo<int>($"SpokenTime{BookId}{UnitId}{ChapterId}");
-                usedTime = time;
+                usedTime = await GetContentInfo<int>($"SpokenTime{BookId}{UnitId}{ChapterId}");
 
                 //默认选择最后一个句子
                 await SelectedSentence(SentenceList.LastOrDefault(p => p.IsEnableTest));
