@@ -12,12 +12,12 @@ using System.Threading.Tasks;
 namespace NorvoZa.ViewModels
 {
     /// <summary>
-    /// Selection cascades grade, then press, then course. cDataList keeps the per-press courses
-    /// from the last grade load, so picking a press needs no service call.
+    /// Selection cascades grade, then press, then course. courseDataList keeps the per-press
+    /// courses from the last grade load, so picking a press needs no service call.
     /// </summary>
     public class CourseSelectionViewModel : ViewModelBase
     {
-        private List<CourseDataInfo> cDataList;
+        private List<CourseDataInfo> courseDataList;
 
         /// <summary>
         /// 课程集合
@@ -113,7 +113,7 @@ namespace NorvoZa.ViewModels
 
                 // SingleOrDefault throws if two entries share a PressId. No match, or no loaded
                 // data, leaves CourseList null.
-                CourseList = cDataList?.SingleOrDefault(p => p.PressId == PressList[PressSelectedIndex].PressId)?.CourseList?.ToBindableCollection();
+                CourseList = courseDataList?.SingleOrDefault(p => p.PressId == PressList[PressSelectedIndex].PressId)?.CourseList?.ToBindableCollection();
             }
         }
         #endregion
@@ -157,11 +157,11 @@ namespace NorvoZa.ViewModels
         {
             var response = await DataHandle(() => CourseService.ServiceInstance.GetCourseList(GradeList[FilterGradeSelectedIndex].GradeId, -1));
 
-            // An empty or failed response keeps the previous cDataList, and PressList and
+            // An empty or failed response keeps the previous courseDataList, and PressList and
             // CourseList stay cleared.
             if (response?.Data?.Count > 0)
             {
-                cDataList = response.Data;
+                courseDataList = response.Data;
 
                 var plist = from p in response.Data
                             select new PressInfo

@@ -82,11 +82,11 @@ namespace NorvoZa.ViewModels
         {
             // Asks for page 1 with page size 1000, so a course with more units than that shows
             // only the first 1000.
-            DataResponse<CourseUnitDataInfo> csubmit = await DataHandle(() => CourseService.ServiceInstance.GetCourseListenUnitList(AppConfigDataInfo.CourseId, 1, 1000), true);
-            if (csubmit?.Data != null)
+            DataResponse<CourseUnitDataInfo> response = await DataHandle(() => CourseService.ServiceInstance.GetCourseListenUnitList(AppConfigDataInfo.CourseId, 1, 1000), true);
+            if (response?.Data != null)
             {
-                courseName = csubmit.Data?.CourseName;
-                UnitList = csubmit.Data.UnitList?.Select(p => new CourseUnitInfoEx
+                courseName = response.Data?.CourseName;
+                UnitList = response.Data.UnitList?.Select(p => new CourseUnitInfoEx
                 {
                     UnitId = p.UnitId,
                     UnitName = p.UnitName,

@@ -89,11 +89,11 @@ namespace NorvoZa.ViewModels
         private async Task LoadCourseUnitList()
         {
             // Asks for page 1 with page size 1000, so units past the first 1000 are not listed.
-            DataResponse<CourseUnitDataInfo> csubmit = await DataHandle(() => CourseService.ServiceInstance.GetCourseReciteLessonUnitList(AppConfigDataInfo.CourseId, 1, 1000), true);
-            if (csubmit?.Data != null)
+            DataResponse<CourseUnitDataInfo> response = await DataHandle(() => CourseService.ServiceInstance.GetCourseReciteLessonUnitList(AppConfigDataInfo.CourseId, 1, 1000), true);
+            if (response?.Data != null)
             {
-                courseName = csubmit.Data?.CourseName;
-                UnitList = csubmit.Data.UnitList?.Select(p => new CourseUnitInfoEx
+                courseName = response.Data?.CourseName;
+                UnitList = response.Data.UnitList?.Select(p => new CourseUnitInfoEx
                 {
                     UnitId = p.UnitId,
                     UnitName = p.UnitName,

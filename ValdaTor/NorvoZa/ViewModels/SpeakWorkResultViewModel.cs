@@ -219,8 +219,8 @@ namespace NorvoZa.ViewModels
         /// </summary>
         public async Task WorksPraise()
         {
-            var tag = await RaldaVel.CourseService.ServiceInstance.PraiseRecordRequestSubmit(RecordId);
-            if (tag)
+            var isPraised = await RaldaVel.CourseService.ServiceInstance.PraiseRecordRequestSubmit(RecordId);
+            if (isPraised)
             {
                 IsCanPraiseRecord = false;
                 await this.SaveContentInfo(DateTime.Now.DateTimeToUnixTime(false),$"PraiseRecordTime{RecordId}");

@@ -275,14 +275,14 @@ namespace NorvoZa.ViewModels
         /// </summary>
         async Task LoadSentenceList()
         {
-            var vInfo = await DataHandle(async () =>
+            var response = await DataHandle(async () =>
               {
                   return await CourseService.ServiceInstance.GetChapterSpeakingInfo(ChapterId);
               });
 
-            if (vInfo.Data?.Count > 0)
+            if (response.Data?.Count > 0)
             {
-                SentenceList = vInfo.Data.Select(p => new SentenceInfo()
+                SentenceList = response.Data.Select(p => new SentenceInfo()
                 {
                     SentenceId = p.SentenceId,
                     SentenceEnglish = p.SentenceEnglish,

@@ -77,8 +77,8 @@ namespace NorvoZa.ViewModels
             // RankInfo is assumed to be set on every item built by LoadRankDetailInfo.
             if (info != null)
             {
-                var vResult = await CourseService.ServiceInstance.PraiseRecordRequestSubmit(info.RankInfo.RecordId);
-                if (vResult)
+                var isPraised = await CourseService.ServiceInstance.PraiseRecordRequestSubmit(info.RankInfo.RecordId);
+                if (isPraised)
                 {
                     info.PraiseNum += 1;
                     // Turns off the like button; the saved time below keeps it off for a day

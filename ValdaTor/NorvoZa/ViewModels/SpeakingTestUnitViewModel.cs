@@ -172,17 +172,17 @@ namespace NorvoZa.ViewModels
 
         async Task LoadCourseSpeakingUnitList()
         {
-            var vUnitInfo = await DataHandle(async () =>
+            var response = await DataHandle(async () =>
               {
                   // Page 1 with size 1000 loads every unit in one request.
                   return await CourseService.ServiceInstance.GetCourseSpeakingUnitList(AppConfigDataInfo.CourseId, 1, 1000);
               });
 
-            if (vUnitInfo?.Data != null)
+            if (response?.Data != null)
             {
-                TextList = vUnitInfo.Data.DynamicList?.Select(p => $"{p.UserName}发布新作品啦,点击查看")?.ToBindableCollection();
+                TextList = response.Data.DynamicList?.Select(p => $"{p.UserName}发布新作品啦,点击查看")?.ToBindableCollection();
 
-                UnitList = vUnitInfo.Data.UnitList?.Select(p =>
+                UnitList = response.Data.UnitList?.Select(p =>
                  new CourseUnitInfoEx()
                  {
                      UnitId = p.UnitId,
