@@ -248,21 +248,21 @@ namespace RalriRel
         /// </summary>
         private static async void OnSentenceStartPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var dp = d as SolnoRoAudioVideoPlayer;
-            if (e.NewValue is double sPoint && sPoint > -1 && dp.media != null)
+            var player = d as SolnoRoAudioVideoPlayer;
+            if (e.NewValue is double sPoint && sPoint > -1 && player.media != null)
             {
                 // isStartMove blocks PositionChanged while the seek settles, so the old position
                 // cannot advance senIndex past the sentence that was just chosen.
-                dp.isStartMove = true;
-                var senIndex = dp.SentenceTimeCodeList?.FindIndex(p => p == sPoint) ?? -1;
-                if (senIndex > -1 && senIndex != dp.senIndex)
+                player.isStartMove = true;
+                var senIndex = player.SentenceTimeCodeList?.FindIndex(p => p == sPoint) ?? -1;
+                if (senIndex > -1 && senIndex != player.senIndex)
                 {
-                    dp.senIndex = senIndex;
-                    dp.CurrentPlaySentenceChanged?.Invoke(dp, new SolnoroBaseEventArgs { IntValue = senIndex });
-                    dp.media.Position = TimeSpan.FromMilliseconds(sPoint);
+                    player.senIndex = senIndex;
+                    player.CurrentPlaySentenceChanged?.Invoke(player, new SolnoroBaseEventArgs { IntValue = senIndex });
+                    player.media.Position = TimeSpan.FromMilliseconds(sPoint);
                     await Task.Delay(200);
                 }
-                dp.isStartMove = false;
+                player.isStartMove = false;
             }
         }
 
@@ -272,16 +272,16 @@ namespace RalriRel
         /// </summary>
         private static async void OnMediaPlayUrlChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var dp = d as SolnoRoAudioVideoPlayer;
+            var player = d as SolnoRoAudioVideoPlayer;
             var url = e.NewValue as string;
             if (url != null && !string.IsNullOrEmpty(url))
             {
                 // The operation mask covers the controls while loading. The Play state handler,
                 // MediaPlayerFailed or a failed SetMediaPlay hides it again.
-                dp.gdOpMask.Visibility = Visibility.Visible;
-                dp.isStartMove = true;
-                await dp.SetMediaPlay();
-                dp.isStartMove = false;
+                player.gdOpMask.Visibility = Visibility.Visible;
+                player.isStartMove = true;
+                await player.SetMediaPlay();
+                player.isStartMove = false;
             }
         }
 
@@ -291,25 +291,25 @@ namespace RalriRel
         /// </summary>
         private static void OnSetPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var dp = d as SolnoRoAudioVideoPlayer;
+            var player = d as SolnoRoAudioVideoPlayer;
             if (!(e.NewValue is string) && e.NewValue is bool b)
             {
                 switch (e.Property.Name)
                 {
                     case "IsSupportSentenceLoop":
-                        dp.imgSentenceLoop.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
+                        player.imgSentenceLoop.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
                         break;
 
                     case "IsSupportPlaySwitch":
-                        dp.imgPrev.Visibility = dp.imgNext.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
+                        player.imgPrev.Visibility = player.imgNext.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
                         break;
 
                     case "IsSupportForwardBack":
-                        dp.gdPrevFive.Visibility = dp.gdNextFive.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
+                        player.gdPrevFive.Visibility = player.gdNextFive.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
                         break;
 
                     case "IsHasMenu":
-                        dp.imgMenu.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
+                        player.imgMenu.Visibility = b ? Visibility.Visible : Visibility.Collapsed;
                         break;
                 }
             }
@@ -322,7 +322,7 @@ namespace RalriRel
         /// </summary>
         private static void OnOperateTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var dp = d as SolnoRoAudioVideoPlayer;
+            var player = d as SolnoRoAudioVideoPlayer;
             if (e.NewValue is int i)
             {
                 switch (i)
@@ -332,31 +332,31 @@ namespace RalriRel
                     case 2:
                         // The side column is 0.6 star against the player's 1 star. For example,
                         // 1600 px of width splits into 1000 and 600.
-                        dp.gdRoot.ColumnDefinitions[1].Width = new GridLength(0.6, GridUnitType.Star);
-                        Grid.SetColumn(dp.gdContent, 1);
-                        Grid.SetRowSpan(dp.gdContent, 3);
-                        dp.imgFullScreen.Visibility = Visibility.Visible;
-                        dp.gdMediaPlayer.Background = new SolidColorBrush(CommonExtension.StringToHexStringToColor("#FF0F0F0F"));
-                        dp.bdOpInfo.Background = new SolidColorBrush(CommonExtension.StringToHexStringToColor("#FF0F0F0F"));
-                        dp.bdOpInfo.CornerRadius = new CornerRadius(0, 0, 0, 8);
-                        dp.tbTotal.Foreground = dp.tbCurrent.Foreground = new SolidColorBrush(Colors.White);
-                        dp.gdTopPanel.Visibility = Visibility.Visible;
-                        dp.pBack.Fill = new SolidColorBrush(Colors.White);
-                        dp.txtBack.Foreground = new SolidColorBrush(Colors.White);
-                        dp.btnBack.Margin = new Thickness(0, 12, 0, 0);
+                        player.gdRoot.ColumnDefinitions[1].Width = new GridLength(0.6, GridUnitType.Star);
+                        Grid.SetColumn(player.gdContent, 1);
+                        Grid.SetRowSpan(player.gdContent, 3);
+                        player.imgFullScreen.Visibility = Visibility.Visible;
+                        player.gdMediaPlayer.Background = new SolidColorBrush(CommonExtension.StringToHexStringToColor("#FF0F0F0F"));
+                        player.bdOpInfo.Background = new SolidColorBrush(CommonExtension.StringToHexStringToColor("#FF0F0F0F"));
+                        player.bdOpInfo.CornerRadius = new CornerRadius(0, 0, 0, 8);
+                        player.tbTotal.Foreground = player.tbCurrent.Foreground = new SolidColorBrush(Colors.White);
+                        player.gdTopPanel.Visibility = Visibility.Visible;
+                        player.pBack.Fill = new SolidColorBrush(Colors.White);
+                        player.txtBack.Foreground = new SolidColorBrush(Colors.White);
+                        player.btnBack.Margin = new Thickness(0, 12, 0, 0);
                         break;
 
                     case 3:
                     case 4:
                     case 5:
-                        Grid.SetRowSpan(dp.gdContent, 2);
-                        dp.gdContent.Margin = new Thickness(0, 8, 0, 0);
-                        dp.gdBack.Width = 760;
-                        dp.pBack.Fill = (Application.Current.Resources["BackPathForeground"] as SolidColorBrush);
-                        dp.txtBack.Foreground = (Application.Current.Resources["PrimaryTextBrush"] as SolidColorBrush);
+                        Grid.SetRowSpan(player.gdContent, 2);
+                        player.gdContent.Margin = new Thickness(0, 8, 0, 0);
+                        player.gdBack.Width = 760;
+                        player.pBack.Fill = (Application.Current.Resources["BackPathForeground"] as SolidColorBrush);
+                        player.txtBack.Foreground = (Application.Current.Resources["PrimaryTextBrush"] as SolidColorBrush);
                         break;
                 }
-                dp.gdRoot.Visibility = Visibility.Visible;
+                player.gdRoot.Visibility = Visibility.Visible;
             }
         }
 
