@@ -620,7 +620,7 @@ namespace NorvoZa.ViewModels
             // matchedWords counts how many times each word has already been matched, so a
             // repeated word takes the next matching scored entry. In "the cat and the dog", the
             // second "the" uses the second scored "the".
-            var temp = arr.Where(p=>!String.IsNullOrEmpty(p)).Select((p, index) =>
+            var operateList = arr.Where(p=>!String.IsNullOrEmpty(p)).Select((p, index) =>
             {
                 //判断是否是单词
                 var isLetter = CommonHelper.ValidateEnglishLetter(p);
@@ -645,12 +645,12 @@ namespace NorvoZa.ViewModels
                     TextColor = wordList != null && isLetter ? scoredWords?.ElementAtOrDefault(count)?.ScoreInfo?.Overall >= 60 ? "#FF0BA95C" : "#FFFF3300" : "",
                 };
             })?.ToList();
-            if (temp == null)
+            if (operateList == null)
             {
                 return null;
             }
 
-            return temp.ToList();
+            return operateList.ToList();
         }
 
 
