@@ -30,15 +30,13 @@ namespace RaldaVel
 
         public async Task<DataResponse<List<SentenDictateInfo>>> GetCourseReciteLessonInfoList(int chpId)
         {
-            var res = await GetDataResult<List<SentenDictateInfo>, JObject>(new JObject { ["txt_id"] = chpId }, "xueba_gettextdetailinfo");
-            return res;
+            return await GetDataResult<List<SentenDictateInfo>, JObject>(new JObject { ["txt_id"] = chpId }, "xueba_gettextdetailinfo");
         }
 
         public async Task<DataResponse<CourseUnitDataInfo>> GetCourseReciteLessonUnitList(int bId, int pIndex, int pSize = 1000)
         {
             // The default page size of 1000 is meant to fetch all units of a book in one page.
-            var res = await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_textunitlist");
-            return res;
+            return await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_textunitlist");
         }
 
         public async Task<bool> SubmitCourseReciteSentenceLog(List<ReciteSentenceLogInfo> list)
@@ -51,34 +49,29 @@ namespace RaldaVel
 
         public async Task<DataResponse<List<SentenDictateInfo>>> GetCourseReciteSentenceInfoList(int chpId)
         {
-            var res = await GetDataResult<List<SentenDictateInfo>, JObject>(new JObject { ["txt_id"] = chpId }, "xueba_getsentencelistinfo");
-            return res;
+            return await GetDataResult<List<SentenDictateInfo>, JObject>(new JObject { ["txt_id"] = chpId }, "xueba_getsentencelistinfo");
         }
 
         public async Task<DataResponse<CourseUnitDataInfo>> GetCourseReciteSentenceUnitList(int bId, int pIndex, int pSize = 1000)
         {
-            var res = await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_sentenceunitlist");
-            return res;
+            return await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_sentenceunitlist");
         }
 
         public async Task<DataResponse<List<SpeakScoreUploadResponseInfo>>> GetSpeakTestScoreUploadResultInfo(SpeakScoreUploadInfo req)
         {
-            var res = await GetDataResult<List<SpeakScoreUploadResponseInfo>, SpeakScoreUploadInfo>(req, "xueba_addtextrepeatlog");
-            return res;
+            return await GetDataResult<List<SpeakScoreUploadResponseInfo>, SpeakScoreUploadInfo>(req, "xueba_addtextrepeatlog");
         }
 
         public async Task<DataResponse<SpeakRankDetailInfo>> GetChapterSpeakingRankInfo(int bId, int chpId)
         {
-            var res = await GetDataResult<SpeakRankDetailInfo, JObject>(new JObject { ["book_id"] = bId, ["txt_id"] = chpId }, "xueba_textexamsort");
-            return res;
+            return await GetDataResult<SpeakRankDetailInfo, JObject>(new JObject { ["book_id"] = bId, ["txt_id"] = chpId }, "xueba_textexamsort");
         }
 
         public async Task<DataResponse<List<ChapterSentenceInfo>>> GetChapterSpeakingInfo(int chpId)
         {
             // The same server method serves listening with flag 1. Flag 0 returns a sentence list
             // here instead of ChapterDataInfo.
-            var res = await GetDataResult<List<ChapterSentenceInfo>, JObject>(new JObject { ["txt_id"] = chpId, ["flag"] = 0 }, "xueba_getcaptionplayinfo");
-            return res;
+            return await GetDataResult<List<ChapterSentenceInfo>, JObject>(new JObject { ["txt_id"] = chpId, ["flag"] = 0 }, "xueba_getcaptionplayinfo");
         }
 
         public async Task<bool> PraiseRecordRequestSubmit(int rId)
@@ -91,52 +84,44 @@ namespace RaldaVel
 
         public async Task<DataResponse<SpeakRecordDetailInfo>> GetRecordScoreDetailInfo(int rId) 
         {
-            var res = await GetDataResult<SpeakRecordDetailInfo, JObject>(new JObject { ["record_id"] = rId }, "xueba_gettextrecordinfo");
-            return res;
+            return await GetDataResult<SpeakRecordDetailInfo, JObject>(new JObject { ["record_id"] = rId }, "xueba_gettextrecordinfo");
         }
 
         public async Task<DataResponse<List<CourseMyWorkInfo>>> GetMyCourseWorkInfoList(int pIndex, int pSize = 20)
         {
-            var res = await GetDataResult<List<CourseMyWorkInfo>, JObject>(new JObject { ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_getmytextexamlist");
-            return res;
+            return await GetDataResult<List<CourseMyWorkInfo>, JObject>(new JObject { ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_getmytextexamlist");
         }
         public async Task<DataResponse<List<CourseDynamicInfo>>> GetCourseDynamicInfoList(int pIndex, int pSize = 20)
         {
-            var res = await GetDataResult<List<CourseDynamicInfo>, JObject>(new JObject { ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_gettextdynamiclist");
-            return res;
+            return await GetDataResult<List<CourseDynamicInfo>, JObject>(new JObject { ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_gettextdynamiclist");
         }
 
         public async Task<DataResponse<CourseUnitDataInfo>> GetCourseSpeakingUnitList(int bId, int pIndex, int pSize = 1000)
         {
-            var res = await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_textspokenlist");
-            return res;
+            return await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "xueba_textspokenlist");
         }
 
         public async Task<DataResponse<ChapterDataInfo>> GetChapterListenInfo(int chpId)
         {
             // Flag 1 returns the listening data. See the flag 0 call above for the speaking
             // variant.
-            var res = await GetDataResult<ChapterDataInfo, JObject>(new JObject { ["txt_id"] = chpId, ["flag"] = 1 }, "xueba_getcaptionplayinfo");
-            return res;
+            return await GetDataResult<ChapterDataInfo, JObject>(new JObject { ["txt_id"] = chpId, ["flag"] = 1 }, "xueba_getcaptionplayinfo");
         }
 
         public async Task<DataResponse<CourseUnitDataInfo>> GetCourseListenUnitList(int bId, int pIndex, int pSize = 1000)
         {
-            var res = await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize  }, "xueba_textlistenlist");
-            return res;
+            return await GetDataResult<CourseUnitDataInfo, JObject>(new JObject { ["book_id"] = bId, ["PageIndex"] = pIndex, ["PageSize"] = pSize  }, "xueba_textlistenlist");
         }
 
         public async Task<DataResponse<List<CourseDataInfo>>> GetCourseList(int gId, int flag = -1)
         {
             // With the default flag of -1 this still sends flag explicitly.
-            var res = await GetDataResult<List<CourseDataInfo>, JObject>(new JObject { ["grade"] = gId, ["flag"] = flag }, "xueba_getpressbooklistnew");
-            return res;
+            return await GetDataResult<List<CourseDataInfo>, JObject>(new JObject { ["grade"] = gId, ["flag"] = flag }, "xueba_getpressbooklistnew");
         }
 
         public async Task<DataResponse<List<GradeInfo>>> GetGradeList()
         {
-            var res = await GetDataResult<List<GradeInfo>, JObject>(new JObject(), "xueba_getgradelist");
-            return res;
+            return await GetDataResult<List<GradeInfo>, JObject>(new JObject(), "xueba_getgradelist");
         }
 
         public (string,string) GetRequestHost() => (ServiceReqInfo.PlayAudioHost, ServiceReqInfo.DownAudioHost);
@@ -157,14 +142,12 @@ namespace RaldaVel
 
         public async Task<DataResponse<ProgramCommentInfo>> WriteCommentContent(ProgramCommentContentPara para)
         {
-            var res = await GetDataResult<ProgramCommentInfo, ProgramCommentContentPara>(para, "v9_news_categorycomment");
-            return res;
+            return await GetDataResult<ProgramCommentInfo, ProgramCommentContentPara>(para, "v9_news_categorycomment");
         }
 
         public async Task<DataResponse<List<ProgramCommentInfo>>> GetProgramCommentList(int cId, int pIndex, int pSize = 20)
         {
-            var res = await GetDataResult<List<ProgramCommentInfo>, JObject>(new JObject { ["catid"] = cId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "v9_news_categorycommentlist");
-            return res;
+            return await GetDataResult<List<ProgramCommentInfo>, JObject>(new JObject { ["catid"] = cId, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "v9_news_categorycommentlist");
         }
 
         public async Task<bool> DeleteCommentInfo(int cmtId)
@@ -198,26 +181,22 @@ namespace RaldaVel
             {
                 reqPara["upid"] = rUid;
             }
-            var res = await GetDataResult<CommentReplyInfo, JObject>(reqPara, isTop ? "comment_replyhost" : "comment_reply");
-            return res;
+            return await GetDataResult<CommentReplyInfo, JObject>(reqPara, isTop ? "comment_replyhost" : "comment_reply");
         }
 
         public async Task<DataResponse<CommentItemInfo>> WriteCommentRequestSubmit(CommentRequestInfo para)
         {
-            var res = await GetDataResult<CommentItemInfo, CommentRequestInfo>(para, "comment_addcommentoss");
-            return res;
+            return await GetDataResult<CommentItemInfo, CommentRequestInfo>(para, "comment_addcommentoss");
         }
 
         public async Task<DataResponse<CommentItemInfo>> GetCourseCommentDetailInfo(int cmtId)
         {
-            var res = await GetDataResult<CommentItemInfo, JObject>(new JObject { ["comment_id"] = cmtId }, "course_getcommentmsg");
-            return res;
+            return await GetDataResult<CommentItemInfo, JObject>(new JObject { ["comment_id"] = cmtId }, "course_getcommentmsg");
         }
 
         public async Task<DataResponse<List<CommentItemInfo>>> GetCourseCommentList(int id,int type,int pIndex,int pSize=20)
         {
-            var res = await GetDataResult<List<CommentItemInfo>, JObject>(new JObject { ["from_id"] = id, ["type_flag"] = type, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "comment_commentlist");
-            return res;
+            return await GetDataResult<List<CommentItemInfo>, JObject>(new JObject { ["from_id"] = id, ["type_flag"] = type, ["PageIndex"] = pIndex, ["PageSize"] = pSize }, "comment_commentlist");
         }
 
 

@@ -57,28 +57,24 @@ namespace RaldaVel
             // RequestKey is read here, a key renewed by an earlier reply is used from the next
             // request on.
             req.Sign = $"{ServiceReqInfo.RequestUID}{ServiceReqInfo.RequestKey}{req.Version}{req.ApTime}{req.Terminal}".MD5EncryptString().ToLower();
-            var res = await GetResponseObjectByPost<DataResponse<R>, DataRequest<P>>(ServiceReqInfo.PostUrl, req, isParasSign);
-            return res;
+            return await GetResponseObjectByPost<DataResponse<R>, DataRequest<P>>(ServiceReqInfo.PostUrl, req, isParasSign);
         }
 
         protected async Task<string> GetResponseString(string url, IDictionary<string, object> parameters = null)
         {
-            var res = await GetResponseString(HttpMethod.Get, url, parameters, null, null);
-            return res;
+            return await GetResponseString(HttpMethod.Get, url, parameters, null, null);
         }
 
 
         protected async Task<byte[]> GetResponseBytes(string url, IDictionary<string, object> parameters = null)
         {
-            var ByteArray = await GetResponseByteArray(HttpMethod.Get, url, parameters, null, null);
-            return ByteArray;
+            return await GetResponseByteArray(HttpMethod.Get, url, parameters, null, null);
         }
 
 
         protected async Task<TResult> GetResponseObjectByGet<TResult>(string url, IDictionary<string, object> parameters = null) where TResult : class, new()
         {
-            var obj = await SetResponseDataInfo<TResult>(HttpMethod.Get, url, parameters, null, null, HttpCompletionOption.ResponseContentRead);
-            return obj;
+            return await SetResponseDataInfo<TResult>(HttpMethod.Get, url, parameters, null, null, HttpCompletionOption.ResponseContentRead);
         }
 
         protected async Task<TResult> GetResponseObjectByPost<TResult, TParams>(string url, TParams parameter = null, bool isParasSign = false)
@@ -95,8 +91,7 @@ namespace RaldaVel
             }
             // The whole request goes out as a single entry holding the compact JSON text.
             var jsonPara = new Dictionary<string, object> { { "", jParas.ToString(Formatting.None) } };
-            var obj = await SetResponseDataInfo<TResult>(HttpMethod.Post, url, jsonPara, null, null, HttpCompletionOption.ResponseContentRead);
-            return obj;
+            return await SetResponseDataInfo<TResult>(HttpMethod.Post, url, jsonPara, null, null, HttpCompletionOption.ResponseContentRead);
         }
 
         /// <summary>
