@@ -74,7 +74,7 @@ namespace RaldaVel
 
         protected async Task<TResult> GetResponseObjectByGet<TResult>(string url, IDictionary<string, object> parameters = null) where TResult : class, new()
         {
-            return await SetResponseDataInfo<TResult>(HttpMethod.Get, url, parameters, null, null, HttpCompletionOption.ResponseContentRead);
+            return await GetResponseDataInfo<TResult>(HttpMethod.Get, url, parameters, null, null, HttpCompletionOption.ResponseContentRead);
         }
 
         protected async Task<TResult> GetResponseObjectByPost<TResult, TParams>(string url, TParams parameter = null, bool isParasSign = false)
@@ -91,7 +91,7 @@ namespace RaldaVel
             }
             // The whole request goes out as a single entry holding the compact JSON text.
             var jsonPara = new Dictionary<string, object> { { "", jParas.ToString(Formatting.None) } };
-            return await SetResponseDataInfo<TResult>(HttpMethod.Post, url, jsonPara, null, null, HttpCompletionOption.ResponseContentRead);
+            return await GetResponseDataInfo<TResult>(HttpMethod.Post, url, jsonPara, null, null, HttpCompletionOption.ResponseContentRead);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace RaldaVel
             return json.Substring(beginIndexArr);
         }
 
-        private async Task<TResult> SetResponseDataInfo<TResult>(HttpMethod method, string url, IDictionary<string, object> parameters, IDictionary<string, string> headers, IDictionary<string, (Stream, string)> streamPrams, HttpCompletionOption option, EventHandler<UpDownProgressEventArgs> download = null, EventHandler<UpDownProgressEventArgs> upload = null)
+        private async Task<TResult> GetResponseDataInfo<TResult>(HttpMethod method, string url, IDictionary<string, object> parameters, IDictionary<string, string> headers, IDictionary<string, (Stream, string)> streamPrams, HttpCompletionOption option, EventHandler<UpDownProgressEventArgs> download = null, EventHandler<UpDownProgressEventArgs> upload = null)
         {
             // With no network the request is never sent and the default value is returned.
             if (!QuaroDor.Common.CheckNetWorkConnection())
