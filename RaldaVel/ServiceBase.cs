@@ -107,13 +107,13 @@ namespace RaldaVel
                 var user = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == app.UserId);
                 if (user != null)
                 {
-                    var ret = jObj["Key"].ToString();
-                    if (!string.IsNullOrEmpty(ret))
+                    var encryptedKey = jObj["Key"].ToString();
+                    if (!string.IsNullOrEmpty(encryptedKey))
                     {
                         // Key and token are renewed in memory before Data is decrypted, so Data is
                         // decrypted with the new key. They are then stored encrypted on the user
                         // record so they survive a restart.
-                        ServiceReqInfo.RequestKey = QuaroDor.Common.DecryptString(0, ret, false);
+                        ServiceReqInfo.RequestKey = QuaroDor.Common.DecryptString(0, encryptedKey, false);
                         ServiceReqInfo.RequestToken = QuaroDor.Common.DecryptString(0, jObj["Token"].ToString(), false);
                         user.UserKey = QuaroDor.Common.EncryptString(0, ServiceReqInfo.RequestKey, false);
                         user.UserToken = QuaroDor.Common.EncryptString(0, ServiceReqInfo.RequestToken, false);
@@ -126,14 +126,14 @@ namespace RaldaVel
                         }
                     }
                 }
-                var dStr = QuaroDor.Common.DecryptString(ServiceReqInfo.RequestKey, "", jObj["Data"].ToString(), false, false);
-                if (!string.IsNullOrEmpty(dStr))
+                var decrypted = QuaroDor.Common.DecryptString(ServiceReqInfo.RequestKey, "", jObj["Data"].ToString(), false, false);
+                if (!string.IsNullOrEmpty(decrypted))
                 {
                     try
                     {
                         // A leading '[' selects array parsing. Any other text is parsed as an
                         // object.
-                        return dStr.StartsWith("[") ? JArray.Parse(dStr) : JObject.Parse(dStr);
+                        return decrypted.StartsWith("[") ? JArray.Parse(decrypted) : JObject.Parse(decrypted);
                     }
                     catch (Exception)
                     {
