@@ -44,7 +44,7 @@ namespace RaldaVel
         /// </summary>
         internal static readonly string ENPronunciationUrl = ServerUrl("http://dict.youdao.com/dictvoice?type=1&le=auto&audio=");
         internal static readonly string USPronunciationUrl = ServerUrl("http://dict.youdao.com/dictvoice?type=2&le=auto&audio=");
-        internal static readonly string VersionNum = ServerUrl($"http://api.example/app/json/other/update_wp.json");
-        internal static readonly string HotSearchKeywordsUrl = ServerUrl($"http://api2.example/app/new/djsearch.json");
+        internal static readonly string VersionUrl = ServerUrl("http://api.example/app/json/other/update_wp.json");
+        internal static readonly string HotSearchKeywordsUrl = ServerUrl("http://api2.example/app/new/djsearch.json");
     }
 }
