@@ -7,7 +7,6 @@ using System;
 using RaldaVel;
 using Caliburn.Micro;
 using System.Reflection;
-using RenraVex.Tables;
 using Autofac;
 using RenraVex;
 
@@ -166,7 +165,7 @@ namespace ValdaTor
 						// With no service type given, takes the first keyed registration whose
 						// string key equals key.
 						var type = container.ComponentRegistry.Registrations.Concat(container.ComponentRegistry.Registrations).SelectMany(
-							x => x.Services.OfType<Autofac.Core.KeyedService>().Where(y => (y as Autofac.Core.KeyedService).ServiceKey as string == key)).FirstOrDefault();
+							x => x.Services.OfType<Autofac.Core.KeyedService>().Where(y => y.ServiceKey as string == key)).FirstOrDefault();
 						if (type == null)
 						{
 							throw new Autofac.Core.DependencyResolutionException($"Unable to locate a service type for key {key}");
@@ -212,7 +211,7 @@ namespace ValdaTor
 			MessageBinder.SpecialValues.Add("$selectedindex", c =>
 			{
 				// Gives null for any source that is not a Selector.
-				if (c.Source is ItemsControl providerAsItemsControl && c.Source is Selector selector)
+				if (c.Source is Selector selector)
 					return selector.SelectedIndex;
 				return null;
 			});

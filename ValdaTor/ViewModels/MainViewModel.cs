@@ -477,7 +477,7 @@ namespace ValdaTor.ViewModels
         /// <param name="e"></param>
         public void PhoneChanged(TextChangedEventArgs e)
         {
-            if ((e?.Source as SCTextBox) is System.Windows.Controls.TextBox txt)
+            if (e?.Source is SCTextBox txt)
             {
                 // This only enables the send button once 11 or more characters are typed; the
                 // actual number format is checked in GetValidCode.

@@ -234,7 +234,7 @@ namespace ValdaTor.ViewModels
 
         public void ValidCodeChanged(TextChangedEventArgs e)
         {
-            if ((e as RoutedEventArgs)?.Source is SCTextBox targetBox)
+            if (e?.Source is SCTextBox targetBox)
             {
                 // A new user must also give a password; a returning user logs in with phone and
                 // code alone.
@@ -252,7 +252,7 @@ namespace ValdaTor.ViewModels
         public void PhoneChanged(TextChangedEventArgs e)
         {
             IsShowMobileError = false;
-            if ((e as RoutedEventArgs)?.Source is SCTextBox targetBox)
+            if (e?.Source is SCTextBox targetBox)
             {
                 // Only the length is checked here; the full format is checked when a code is
                 // requested.

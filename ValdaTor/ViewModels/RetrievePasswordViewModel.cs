@@ -291,7 +291,7 @@ namespace ValdaTor.ViewModels
 
         public void ValidCodeChanged(TextChangedEventArgs e)
         {
-            if ((e as RoutedEventArgs)?.Source is SCTextBox targetBox)
+            if (e?.Source is SCTextBox targetBox)
             {
                 IsShowCodeError = false;
                 // Reads the box text directly, since the bound ValidCode may not be updated yet
@@ -302,7 +302,7 @@ namespace ValdaTor.ViewModels
 
         public void PhoneChanged(TextChangedEventArgs e)
         {
-            if ((e as RoutedEventArgs)?.Source is SCTextBox targetBox)
+            if (e?.Source is SCTextBox targetBox)
             {
                 IsShowMobileError = false;
                 // Eleven characters is enough to enable the send button; the real format check
