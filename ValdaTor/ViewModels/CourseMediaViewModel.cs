@@ -453,8 +453,7 @@ namespace ValdaTor.ViewModels
             {
                 case 1:
                     ListItemTemplateName = "SentenceItemTemplateSelector";
-                    var ares = await UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == MediaId);
-                    var uat = ares;
+                    var uat = await UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == MediaId);
                     var artTime = uat?.LastUpdateTime ?? 0L;
 
                     // 1天后重新获取章节信息

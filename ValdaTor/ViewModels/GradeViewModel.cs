@@ -50,11 +50,10 @@ namespace ValdaTor.ViewModels
             // page stays open.
             if (this.CurrentGradeIndex > -1)
             {
-                bool result = false;
                 // The same type value, 4, is used when loading the level list, so saving and
                 // loading refer to the same kind of level.
                 int type = 4;
-                result = await ServiceInstance.SetUserLevelInfo(GradeList[CurrentGradeIndex].GradeId, type);
+                bool result = await ServiceInstance.SetUserLevelInfo(GradeList[CurrentGradeIndex].GradeId, type);
                 if (result)
                 {
                     // IsEnableBack is set only when this page is opened from the personal centre.

@@ -1281,7 +1281,7 @@ namespace ValdaTor.ViewModels
         private void DeleteView(IScreen vm)
         {
             // Removing a screen also unsubscribes it, so closed screens stop receiving messages.
-            if (vm is ViewModelBase vmb)
+            if (vm is ViewModelBase)
             {
                 this.EventAggregator.Unsubscribe(vm);
                 Items.Remove(vm);
@@ -1367,8 +1367,7 @@ namespace ValdaTor.ViewModels
                 {
                     await LoadingOperate(true);
                     //1、获取这一年级段对应的
-                    int gradeVal = 0;
-                    gradeVal = 4;
+                    int gradeVal = 4;
                     var resLevel = await DataHandle(() => UserService.ServiceInstance.GetLevelDataInfo(gradeVal, false));
                     await LoadingOperate(false);
                     if (resLevel?.Data == null)

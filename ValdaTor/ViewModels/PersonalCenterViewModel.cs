@@ -224,11 +224,9 @@ namespace ValdaTor.ViewModels
             // An index of -1 means no grade is selected; the panel still closes in that case.
             if (this.CurrentGradeIndex > -1)
             {
-                int tempIndex = 0;
-                tempIndex = 4;
                 // The local row and the shared grade id change only after the server accepts the
                 // new grade.
-                if (await UserService.ServiceInstance.SetUserLevelInfo(this.GradeList[this.CurrentGradeIndex].GradeId, tempIndex))
+                if (await UserService.ServiceInstance.SetUserLevelInfo(this.GradeList[this.CurrentGradeIndex].GradeId, 4))
                 {
                     var user = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == AppConfigDataInfo.UserId);
                     if (user != null)
