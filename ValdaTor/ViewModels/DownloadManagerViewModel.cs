@@ -461,14 +461,14 @@ namespace ValdaTor.ViewModels
             {
                 // -1 stands for no lesson playing; ArticleId is assumed never to be -1, so no
                 // program matches it.
-                int cpId = -1;
+                int playingId = -1;
                 MainViewModel parent = (this.Parent as HomeViewModel)?.Parent as MainViewModel;
                 if (parent != null)
                 {
                     CourseMediaViewModel courseMidia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
                     if (courseMidia != null)
                     {
-                        cpId = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying)?.MediaId ?? -1;
+                        playingId = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying)?.MediaId ?? -1;
                     }
                 }
                 await LoadingOperate(true, "正在删除");
@@ -477,12 +477,12 @@ namespace ValdaTor.ViewModels
                 for (int i = ProgramList.Count - 1; i >= 0; i--)
                 {
                     var list = ProgramList[i].ArticleList.Select(p => p.ArticleId).ToList();
-                    if (list.Contains(cpId))
+                    if (list.Contains(playingId))
                     {
                         continue;
                     }
                     // Passing null args skips the per-program playing check, which was already
-                    // done above with cpId.
+                    // done above with playingId.
                     await DeleteProgramClick(ProgramList[i], null);
                 }
                 await LoadingOperate(false);
@@ -569,8 +569,8 @@ namespace ValdaTor.ViewModels
                         CourseMediaViewModel courseMidia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
                         if (courseMidia != null)
                         {
-                            PlayerListContentInfo cp = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying);
-                            if (info.ArticleList.Select(p => p.ArticleId).ToList().Contains(cp?.MediaId ?? -1))
+                            PlayerListContentInfo playing = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying);
+                            if (info.ArticleList.Select(p => p.ArticleId).ToList().Contains(playing?.MediaId ?? -1))
                             {
                                 NotifyInfo("当前节目有文章正在播放，不能删除");
                                 return;

@@ -804,27 +804,27 @@ namespace ValdaTor.ViewModels
             {
                 // FileId must be numeric, because Convert.ToInt32 throws otherwise. It matches
                 // ArticleId in the user table.
-                var tId = Convert.ToInt32(item.FileId);
-                UserAritcleTable dItem = await UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == tId);
-                if (dItem != null)
+                var articleId = Convert.ToInt32(item.FileId);
+                UserAritcleTable article = await UserDBContext.Instance.GetEntityByWhere<UserAritcleTable>(p => p.ArticleId == articleId);
+                if (article != null)
                 {
                     //1、就更改状态(下载异常 网络差或其它)
                     if (e.ProgressPercentage == -1)
                     {
-                        dItem.DownloadStatus = 4;
-                        await UserDBContext.Instance.UpdateEntity(dItem);
+                        article.DownloadStatus = 4;
+                        await UserDBContext.Instance.UpdateEntity(article);
                         (((ActiveItem as HomeViewModel)?.ActiveItem ?? ActiveItem) as ViewModelBase)?.DownloadCompleted(item, e);
                         return;
                     }
                     //2、更改状态
-                    dItem.DownloadStatus = 5;
-                    await UserDBContext.Instance.UpdateEntity(dItem);
+                    article.DownloadStatus = 5;
+                    await UserDBContext.Instance.UpdateEntity(article);
                     //3、更改课程已下载数量
-                    var sItem = await UserDBContext.Instance.GetEntityByWhere<UserProgramTable>(p => p.ProgramId == dItem.ProgramId);
-                    if (sItem != null)
+                    var program = await UserDBContext.Instance.GetEntityByWhere<UserProgramTable>(p => p.ProgramId == article.ProgramId);
+                    if (program != null)
                     {
-                        sItem.ArticleNum += 1;
-                        await UserDBContext.Instance.UpdateEntity(sItem);
+                        program.ArticleNum += 1;
+                        await UserDBContext.Instance.UpdateEntity(program);
                     }
                 }
                 // The home screen hosts its own child screens, so download events go to its active

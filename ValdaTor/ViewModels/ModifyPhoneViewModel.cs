@@ -233,9 +233,9 @@ namespace ValdaTor.ViewModels
         /// <param name="e"></param>
         public void ValidCodeChanged(TextChangedEventArgs e)
         {
-            if ((e?.Source is SCTextBox txtStudentAccount))
+            if ((e?.Source is SCTextBox targetBox))
             {
-                this.FinishOpacity = (!string.IsNullOrEmpty(txtStudentAccount.Text)
+                this.FinishOpacity = (!string.IsNullOrEmpty(targetBox.Text)
                     && !string.IsNullOrEmpty(this.Password) && this.IsCanSendCode) ? 1 : 0.5;
             }
         }
@@ -246,11 +246,11 @@ namespace ValdaTor.ViewModels
         /// <param name="e"></param>
         public void PhoneChanged(TextChangedEventArgs e)
         {
-            if ((e?.Source is SCTextBox txtStudentAccount))
+            if ((e?.Source is SCTextBox targetBox))
             {
                 // Eleven or more characters count as a complete number for enabling submit; the
                 // actual format check happens only when a code is requested.
-                this.IsCanSendCode = txtStudentAccount.Text.Length >= 11;
+                this.IsCanSendCode = targetBox.Text.Length >= 11;
                 this.FinishOpacity = (!string.IsNullOrEmpty(this.ValidCode)
                     && !string.IsNullOrEmpty(this.Password) && this.IsCanSendCode) ? 1 : 0.5;
             }

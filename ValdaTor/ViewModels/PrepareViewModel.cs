@@ -151,9 +151,9 @@ namespace ValdaTor.ViewModels
         {
             // The shared database connection is closed and disposed before shutdown so nothing
             // holds it open while the app exits.
-            var dBContext = AppDBContext.Instance.DbContext.GetConnection();
-            dBContext.Close();
-            dBContext.Dispose();
+            var connection = AppDBContext.Instance.DbContext.GetConnection();
+            connection.Close();
+            connection.Dispose();
 
             Application.Current.Shutdown();
         }

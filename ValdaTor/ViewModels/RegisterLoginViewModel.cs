@@ -280,13 +280,13 @@ namespace ValdaTor.ViewModels
             return base.OnInitialize();
         }
 
-        private async Task RegisterOperate((bool, string) tur)
+        private async Task RegisterOperate((bool, string) result)
         {
-            if (tur.Item1)
+            if (result.Item1)
             {
                 // A true result is acted on only when its message reports success; anything else
                 // leaves the page as it is.
-                if (tur.Item2.Contains("成功"))
+                if (result.Item2.Contains("成功"))
                 {
                     // The user id is read from the active config row, falling back to 0 when none
                     // is stored.
@@ -301,9 +301,9 @@ namespace ValdaTor.ViewModels
             {
                 // A failure with a server message shows that message; without one a generic
                 // registration failure is shown.
-                if (!string.IsNullOrEmpty(tur.Item2))
+                if (!string.IsNullOrEmpty(result.Item2))
                 {
-                    PrepVM.PromptText = tur.Item2;
+                    PrepVM.PromptText = result.Item2;
                     PrepVM.IsNotifyPrompt = true;
                 }
                 else
