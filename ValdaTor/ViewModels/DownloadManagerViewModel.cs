@@ -286,8 +286,8 @@ namespace ValdaTor.ViewModels
                 MainViewModel parent = (this.Parent as HomeViewModel)?.Parent as MainViewModel;
                 if (parent != null)
                 {
-                    CourseMediaViewModel courseMidia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
-                    if (courseMidia != null && courseMidia.PlayList.SingleOrDefault(p => p.MediaId == info.ArticleId && p.IsPlaying) != null)
+                    CourseMediaViewModel courseMedia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
+                    if (courseMedia != null && courseMedia.PlayList.SingleOrDefault(p => p.MediaId == info.ArticleId && p.IsPlaying) != null)
                     {
                         NotifyInfo("当前文章正在播放，不能删除");
                         return;
@@ -465,10 +465,10 @@ namespace ValdaTor.ViewModels
                 MainViewModel parent = (this.Parent as HomeViewModel)?.Parent as MainViewModel;
                 if (parent != null)
                 {
-                    CourseMediaViewModel courseMidia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
-                    if (courseMidia != null)
+                    CourseMediaViewModel courseMedia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
+                    if (courseMedia != null)
                     {
-                        playingId = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying)?.MediaId ?? -1;
+                        playingId = courseMedia.PlayList.SingleOrDefault(p => p.IsPlaying)?.MediaId ?? -1;
                     }
                 }
                 await LoadingOperate(true, "正在删除");
@@ -566,10 +566,10 @@ namespace ValdaTor.ViewModels
                     MainViewModel parent = (this.Parent as HomeViewModel)?.Parent as MainViewModel;
                     if (parent != null)
                     {
-                        CourseMediaViewModel courseMidia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
-                        if (courseMidia != null)
+                        CourseMediaViewModel courseMedia = parent.Items.SingleOrDefault(p => p is CourseMediaViewModel) as CourseMediaViewModel;
+                        if (courseMedia != null)
                         {
-                            PlayerListContentInfo playing = courseMidia.PlayList.SingleOrDefault(p => p.IsPlaying);
+                            PlayerListContentInfo playing = courseMedia.PlayList.SingleOrDefault(p => p.IsPlaying);
                             if (info.ArticleList.Select(p => p.ArticleId).ToList().Contains(playing?.MediaId ?? -1))
                             {
                                 NotifyInfo("当前节目有文章正在播放，不能删除");

@@ -163,10 +163,10 @@ namespace ValdaTor.ViewModels
              // The stored course overrides AppConfigDataInfo.CourseId only when one is found.
              // Otherwise any earlier CourseId is kept, and the page below is built with null names
              // and all features off.
-             var coureInfo= await this.GetContentInfo<CourseInfo>("CourseId");
-            if (coureInfo!=null)
+             var courseInfo= await this.GetContentInfo<CourseInfo>("CourseId");
+            if (courseInfo!=null)
             {
-                AppConfigDataInfo.CourseId = coureInfo.CourseId;
+                AppConfigDataInfo.CourseId = courseInfo.CourseId;
             }
           
             // A CourseId of zero or less means no course has been chosen yet, so the user is sent
@@ -178,11 +178,11 @@ namespace ValdaTor.ViewModels
                 DeleteView(Items.SingleOrDefault(p => p is SpecificTrainingViewModel));
                 await NavigationToView(new SpecificTrainingViewModel
                 {
-                    CourseName = coureInfo?.CourseName,
-                    CourseImage = coureInfo?.CourseImage,
-                    IsEnableLessonListen=coureInfo?.IsEnableTing==1,
-                    IsEnableSpeakingTest=coureInfo?.IsEnableKouYu==1,
-                    IsEnableReciteSentence=coureInfo?.IsEnableReciteSentence==1
+                    CourseName = courseInfo?.CourseName,
+                    CourseImage = courseInfo?.CourseImage,
+                    IsEnableLessonListen=courseInfo?.IsEnableTing==1,
+                    IsEnableSpeakingTest=courseInfo?.IsEnableKouYu==1,
+                    IsEnableReciteSentence=courseInfo?.IsEnableReciteSentence==1
                 });
 
             }

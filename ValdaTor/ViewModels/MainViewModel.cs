@@ -129,7 +129,7 @@ namespace ValdaTor.ViewModels
         /// <summary>
         /// 倒记时秒
         /// </summary>
-        int countDownSenconds = 59;
+        int countDownSeconds = 59;
         /// <summary>
         /// 是否能发送验证码
         /// </summary>
@@ -418,7 +418,7 @@ namespace ValdaTor.ViewModels
             NewPassword = string.Empty;
             ValidateCode = string.Empty;
             CountDownText = "获取验证码";
-            countDownSenconds = 59;
+            countDownSeconds = 59;
             if (timer != null)
             {
                 timer.Stop();
@@ -446,9 +446,9 @@ namespace ValdaTor.ViewModels
             if (info.Item2.Contains("成功"))
             {
                 KeepTimeOpacity = 0.5;
-                // The countdown starts from countDownSenconds, which is 59, so the first text
+                // The countdown starts from countDownSeconds, which is 59, so the first text
                 // shown is "59s".
-                CountDownText = $"{countDownSenconds}s";
+                CountDownText = $"{countDownSeconds}s";
                 // A timer is only created when none exists, so repeated successful sends never run
                 // two timers decrementing the same counter.
                 if (timer == null)
@@ -457,16 +457,16 @@ namespace ValdaTor.ViewModels
                     {
                         // The tick at 1 resets instead of showing "0s". The counter goes back to
                         // 59 and the timer is discarded, ready for the next send.
-                        if (countDownSenconds <= 1)
+                        if (countDownSeconds <= 1)
                         {
                             KeepTimeOpacity = 1;
                             CountDownText = "获取验证码";
-                            countDownSenconds = 59;
+                            countDownSeconds = 59;
                             timer?.Stop();
                             timer = null;
                             return;
                         }
-                        CountDownText = $"{--countDownSenconds}s";
+                        CountDownText = $"{--countDownSeconds}s";
                     });
                 }
             }

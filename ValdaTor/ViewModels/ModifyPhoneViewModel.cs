@@ -132,7 +132,7 @@ namespace ValdaTor.ViewModels
         /// <summary>
         /// 验证码倒计时秒数
         /// </summary>
-        private int countDownSenconds = 59;
+        private int countDownSeconds = 59;
 
         /// <summary>
         /// 完成按钮事件
@@ -194,16 +194,16 @@ namespace ValdaTor.ViewModels
                         this.KeepTimeOpacity = 0.5;
                         // The countdown starts at 59 seconds, and each tick decrements it before
                         // display, so the visible values run 59, 58, down to 1.
-                        this.CountDownText = $"{this.countDownSenconds}s";
+                        this.CountDownText = $"{this.countDownSeconds}s";
                         // The null check stops a second timer from being created while one is
                         // still running.
                         if (this.timer == null)
                         {
                             this.timer = CommonHelper.CreateTimeKeeping(() =>
                             {
-                                if (this.countDownSenconds > 1)
+                                if (this.countDownSeconds > 1)
                                 {
-                                    this.CountDownText = $"{--this.countDownSenconds}s";
+                                    this.CountDownText = $"{--this.countDownSeconds}s";
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace ValdaTor.ViewModels
                                     this.IsEnableMobile = true;
                                     this.KeepTimeOpacity = 1;
                                     this.CountDownText = "获取验证码";
-                                    this.countDownSenconds = 59;
+                                    this.countDownSeconds = 59;
                                     this.timer?.Stop();
                                     this.timer = null;
                                 }

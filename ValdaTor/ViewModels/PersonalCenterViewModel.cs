@@ -345,10 +345,10 @@ namespace ValdaTor.ViewModels
 
                         // The home header holds its own copy of the avatar and is refreshed the same
                         // way.
-                        if (this.Parent is HomeViewModel parentModle)
+                        if (this.Parent is HomeViewModel parentModel)
                         {
-                            parentModle.UserHeadImage = null;
-                            parentModle.UserHeadImage = resImg;
+                            parentModel.UserHeadImage = null;
+                            parentModel.UserHeadImage = resImg;
                         }
                     }
                     else

@@ -24,7 +24,7 @@ namespace ValdaTor.ViewModels
         /// Seconds left before another code can be sent; the timer counts it down and resets it to
         /// 59 when the wait ends.
         /// </summary>
-        private int countDownSenconds = 59;
+        private int countDownSeconds = 59;
         private DispatcherTimer timer;
         /// <summary>
         /// 宿主控制器
@@ -192,7 +192,7 @@ namespace ValdaTor.ViewModels
                 {
                     IsEnableMobile = false;
                     KeepTimeOpacity = 0.5;
-                    CountDownText = $"{countDownSenconds}s";
+                    CountDownText = $"{countDownSeconds}s";
 
                     // A live countdown is reused rather than started twice, which would make the
                     // seconds drop twice as fast.
@@ -202,13 +202,13 @@ namespace ValdaTor.ViewModels
                         {
                             // At 1 the wait ends instead of showing 0s: the phone field opens
                             // again and the counter goes back to 59 for the next send.
-                            if (countDownSenconds <= 1)
+                            if (countDownSeconds <= 1)
                             {
                                 IsEnableMobile = true;
                                 KeepTimeOpacity = 1;
                                 CountDownText = "获取验证码";
 
-                                countDownSenconds = 59;
+                                countDownSeconds = 59;
                                 timer?.Stop();
                                 timer = null;
                             }
@@ -216,7 +216,7 @@ namespace ValdaTor.ViewModels
                             {
                                 // Pre-decrement: 59 is shown at once, so the ticks show 58 down to
                                 // 1.
-                                CountDownText = $"{--countDownSenconds}s";
+                                CountDownText = $"{--countDownSeconds}s";
                             }
 
                         }, 1, false);

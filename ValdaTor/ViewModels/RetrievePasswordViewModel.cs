@@ -21,7 +21,7 @@ namespace ValdaTor.ViewModels
         /// <summary>
         /// Same 59-second resend countdown as the login page, kept separately for this page.
         /// </summary>
-        private int countDownSenconds = 59;
+        private int countDownSeconds = 59;
         private DispatcherTimer timer;
         /// <summary>
         /// 宿主控制器
@@ -242,7 +242,7 @@ namespace ValdaTor.ViewModels
                 {
                     IsEnableMobile = false;
                     KeepTimeOpacity = 0.5;
-                    CountDownText = $"{countDownSenconds}s";
+                    CountDownText = $"{countDownSeconds}s";
 
                     // A running countdown is left alone so a second timer never drives the same
                     // counter.
@@ -252,19 +252,19 @@ namespace ValdaTor.ViewModels
                         {
                             // Ends at 1 rather than 0, re-enabling the phone field and resetting
                             // the counter to 59.
-                            if (countDownSenconds <= 1)
+                            if (countDownSeconds <= 1)
                             {
                                 IsEnableMobile = true;
                                 KeepTimeOpacity = 1;
                                 CountDownText = "获取验证码";
 
-                                countDownSenconds = 59;
+                                countDownSeconds = 59;
                                 timer?.Stop();
                                 timer = null;
                             }
                             else
                             {
-                                CountDownText = $"{--countDownSenconds}s";
+                                CountDownText = $"{--countDownSeconds}s";
                             }
 
                         }, 1, false);
