@@ -35,7 +35,7 @@ namespace QuaroDor
 
         private NAudio.CoreAudioApi.WasapiCapture capture;
         private WaveFileWriter waveWriter;
-        private string mp3FileName;
+        private string recordFileName;
         private bool isConMp3 = false;
 
         /// <summary>
@@ -77,9 +77,9 @@ namespace QuaroDor
         /// <returns></returns>
         public bool CheckIsExistsMicrophone()
         {
-            using (var capture = new MMDeviceEnumerator())
+            using (var enumerator = new MMDeviceEnumerator())
             {
-                var devices = capture.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
+                var devices = enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
                 // True when at least one active capture endpoint exists; disabled or unplugged
                 // devices are not counted.
                 return devices?.Count > 0;
@@ -94,10 +94,10 @@ namespace QuaroDor
             IsFinishRecord = false;
             // The extension is appended here, so fileName must be given without one; "rec/a" with
             // isRecMp3 true becomes the full path of "rec/a.mp3".
-            this.mp3FileName = Path.GetFullPath(fileName + "."+ (isRecMp3 ?"mp3" : "wav"));
-            if (!Directory.Exists(Path.GetDirectoryName(mp3FileName)))
+            this.recordFileName = Path.GetFullPath(fileName + "."+ (isRecMp3 ?"mp3" : "wav"));
+            if (!Directory.Exists(Path.GetDirectoryName(recordFileName)))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(mp3FileName));
+                Directory.CreateDirectory(Path.GetDirectoryName(recordFileName));
             }
             this.isConMp3 = isRecMp3;
             string tempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
@@ -108,10 +108,10 @@ namespace QuaroDor
             // A capture initialised before and never started is let go with its temp file.
             waveWriter?.Dispose();
             this.capture?.Dispose();
-            using (var capture = new MMDeviceEnumerator())
+            using (var enumerator = new MMDeviceEnumerator())
             {
-                var syCap = capture.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Console);
-                this.capture = new WasapiCapture(syCap);
+                var device = enumerator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Console);
+                this.capture = new WasapiCapture(device);
                 // WASAPI capture normally delivers 32-bit float; forcing 16 bits makes the
                 // captured bytes match the 16-bit PCM header written by waveWriter below, so the
                 // temp file and both conversions read it as integer PCM.
@@ -160,7 +160,7 @@ namespace QuaroDor
                 using (var pcm = WaveFormatConversionStream.CreatePcmStream(wav))
                 using (var resmp = new WaveFormatConversionStream(new WaveFormat(16000, 16, 1), pcm))
                 {
-                    WaveFileWriter.CreateWaveFile(this.mp3FileName, resmp);
+                    WaveFileWriter.CreateWaveFile(this.recordFileName, resmp);
                 }
 
             }
@@ -178,7 +178,7 @@ namespace QuaroDor
                 using (var resmp = new WaveFormatConversionStream(new WaveFormat(wav.WaveFormat.SampleRate, wav.WaveFormat.BitsPerSample, 1), pcm))
                 {
                     // The 32 is the LAME bitrate in kbps.
-                    using (LameMP3FileWriter mp3 = new LameMP3FileWriter(this.mp3FileName, resmp.WaveFormat, 32, null))
+                    using (LameMP3FileWriter mp3 = new LameMP3FileWriter(this.recordFileName, resmp.WaveFormat, 32, null))
                     {
                         resmp.CopyTo(mp3);
                     }
@@ -238,8 +238,8 @@ namespace QuaroDor
         /// <returns></returns>
         public static WriteableBitmap GenerateQrCode(string text, int width, int height)
         {
-            var write = new ZXing.Presentation.BarcodeWriter { Format = BarcodeFormat.QR_CODE };
-            write.Options = new QrCodeEncodingOptions
+            var writer = new ZXing.Presentation.BarcodeWriter { Format = BarcodeFormat.QR_CODE };
+            writer.Options = new QrCodeEncodingOptions
             {
                 DisableECI = true,
                 CharacterSet = Encoding.UTF8.BodyName,
@@ -247,7 +247,7 @@ namespace QuaroDor
                 Height = height,
                 Margin = 0
             };
-            return write.Write(text);
+            return writer.Write(text);
         }
     }
 }
