@@ -21,20 +21,19 @@ namespace QuaroDor
         {
             try
             {
-                long num = quality;
                 using Bitmap bitmap = new Bitmap(sourceFile);
                 ImageCodecInfo encoderInfo = GetEncoderInfo("image/jpeg");
-                System.Drawing.Imaging.Encoder quality2 = System.Drawing.Imaging.Encoder.Quality;
+                System.Drawing.Imaging.Encoder qualityEncoder = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters encoderParameters = new EncoderParameters(1);
-                EncoderParameter encoderParameter = new EncoderParameter(quality2, num);
+                EncoderParameter encoderParameter = new EncoderParameter(qualityEncoder, quality);
                 encoderParameters.Param[0] = encoderParameter;
                 float width = bitmap.Width;
                 float height = bitmap.Height;
-                using Bitmap bitmap2 = new Bitmap((int)(width / (float)multiple), (int)(height / (float)multiple));
-                var graphics = Graphics.FromImage(bitmap2);
-                graphics.DrawImage(bitmap, 0f, 0f, width / (float)multiple, height / (float)multiple);
+                using Bitmap thumbnail = new Bitmap((int)(width / multiple), (int)(height / multiple));
+                var graphics = Graphics.FromImage(thumbnail);
+                graphics.DrawImage(bitmap, 0f, 0f, width / multiple, height / multiple);
                 graphics.Dispose();
-                bitmap2.Save(outputFile, encoderInfo, encoderParameters);
+                thumbnail.Save(outputFile, encoderInfo, encoderParameters);
                 return true;
             }
             catch
