@@ -77,7 +77,7 @@ namespace QuaroDor
 
         private void ReaderEntryExtractionProgress(object sender, ReaderExtractionEventArgs<IEntry> e)
         {
-            if ((e.Item is SevenZipArchiveEntry && (e.Item as SevenZipArchiveEntry).Archive.Entries?.Count() == 1) ||
+            if ((e.Item is SevenZipArchiveEntry entry && entry.Archive.Entries?.Count() == 1) ||
                  (e.ReaderProgress?.PercentageRead >= 100 && e.ReaderProgress?.PercentageReadExact >= 100))
             {
                 // BytesTransferred counts the whole entry so far: a single entry's progress is that count.
