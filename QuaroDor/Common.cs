@@ -13,7 +13,7 @@ namespace QuaroDor
     public class Common
     {
         private static SkegnCallback callback;
-        private static volatile bool isTest = false;
+        private static volatile bool isReviewFinished = false;
         private static string resStr = "";
 
         [DllImport("SolnoRoSecurity.dll", CharSet = CharSet.Ansi, SetLastError = true, CallingConvention = CallingConvention.Cdecl, EntryPoint = "EncryptStr")]
@@ -32,7 +32,7 @@ namespace QuaroDor
         public static extern IntPtr MD5EncryptString(string text, StringBuilder outText);
 
         [DllImport("wininet.dll")]
-        public static extern bool InternetGetConnectedState(out int conState, int reder);
+        public static extern bool InternetGetConnectedState(out int conState, int reserved);
 
         [DllImport("SolnoRoSecurity.dll", CharSet = CharSet.Ansi, SetLastError = true, CallingConvention = CallingConvention.Cdecl, EntryPoint = "EncryptLocalFile")]
         public static extern IntPtr EncryptFile(string fileName, StringBuilder outFileName);
@@ -139,11 +139,11 @@ namespace QuaroDor
             StopSkegn(engine);
             await Task.Run(() =>
             {
-                while (!isTest)
+                while (!isReviewFinished)
                 {
                 }
             });
-            isTest = false;
+            isReviewFinished = false;
             usrdata.Free();
             return string.IsNullOrEmpty(resStr) ? new ReviewResultDataInfo() : JsonConvert.DeserializeObject<ReviewResultDataInfo>(resStr);
         }
@@ -290,7 +290,7 @@ namespace QuaroDor
             {
                 resStr = Encoding.UTF8.GetString(message);
             }
-            isTest = true;
+            isReviewFinished = true;
             return 0;
         }
     }
