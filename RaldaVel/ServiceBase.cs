@@ -113,10 +113,10 @@ namespace RaldaVel
                         // Key and token are renewed in memory before Data is decrypted, so Data is
                         // decrypted with the new key. They are then stored encrypted on the user
                         // record so they survive a restart.
-                        ServiceReqInfo.RequestKey = QuaroDor.Common.DecryptString(EncryptionMensuration.User, encryptedKey, false);
-                        ServiceReqInfo.RequestToken = QuaroDor.Common.DecryptString(EncryptionMensuration.User, jObj["Token"].ToString(), false);
-                        user.UserKey = QuaroDor.Common.EncryptString(EncryptionMensuration.User, ServiceReqInfo.RequestKey, false);
-                        user.UserToken = QuaroDor.Common.EncryptString(EncryptionMensuration.User, ServiceReqInfo.RequestToken, false);
+                        ServiceReqInfo.RequestKey = QuaroDor.Common.DecryptString(EncryptionType.User, encryptedKey, false);
+                        ServiceReqInfo.RequestToken = QuaroDor.Common.DecryptString(EncryptionType.User, jObj["Token"].ToString(), false);
+                        user.UserKey = QuaroDor.Common.EncryptString(EncryptionType.User, ServiceReqInfo.RequestKey, false);
+                        user.UserToken = QuaroDor.Common.EncryptString(EncryptionType.User, ServiceReqInfo.RequestToken, false);
                         await AppDBContext.Instance.UpdateEntity(user);
                         // On a token failure with IsDecode 0, Data is not encrypted and is
                         // returned unchanged.

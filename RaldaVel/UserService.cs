@@ -65,7 +65,7 @@ namespace RaldaVel
             user.UserName = info.UserName;
             user.UserEmail = info.Email;
             user.UserHeadImage = info.IconUrl;
-            user.UserMobile = string.IsNullOrEmpty(info.Mobile) ? null : QuaroDor.Common.EncryptString(EncryptionMensuration.User, info.Mobile, false);
+            user.UserMobile = string.IsNullOrEmpty(info.Mobile) ? null : QuaroDor.Common.EncryptString(EncryptionType.User, info.Mobile, false);
             user.UserKey = info.DecryptKey;
             user.UserToken = res.Token;
             await db.AddEntity(user);
@@ -78,7 +78,7 @@ namespace RaldaVel
             app.IsActivate = true;
             app.IsAutoLogin = isAutoLogin;
             await db.AddEntity(app);
-            SetRequestCorrelationParamter(info.UID, QuaroDor.Common.DecryptString(EncryptionMensuration.User, info.DecryptKey, false), QuaroDor.Common.DecryptString(EncryptionMensuration.User, res.Token, false));
+            SetRequestCorrelationParamter(info.UID, QuaroDor.Common.DecryptString(EncryptionType.User, info.DecryptKey, false), QuaroDor.Common.DecryptString(EncryptionType.User, res.Token, false));
             return (true, res.Msg);
         }
 

@@ -150,7 +150,7 @@ namespace NorvoZa.Tests
             async Task<(string Key, string Token)> Stored()
             {
                 var user = await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == uid);
-                return (QuaroDor.Common.DecryptString(0, user.UserKey, false), QuaroDor.Common.DecryptString(0, user.UserToken, false));
+                return (QuaroDor.Common.DecryptString(QuaroDor.EncryptionType.User, user.UserKey, false), QuaroDor.Common.DecryptString(QuaroDor.EncryptionType.User, user.UserToken, false));
             }
             var (key, token) = await Stored();
 

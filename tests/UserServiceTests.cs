@@ -24,7 +24,7 @@ namespace NorvoZa.Tests
 
         private static async Task<UserInfoTable> StoredUser() { var uid = (await ActiveConfig()).UserId; return await AppDBContext.Instance.GetEntityByWhere<UserInfoTable>(p => p.UserId == uid); }
 
-        private static string Decrypt(string text) => QuaroDor.Common.DecryptString(0, text, false);
+        private static string Decrypt(string text) => QuaroDor.Common.DecryptString(QuaroDor.EncryptionType.User, text, false);
 
         private static async Task<bool> LogIn(string name, string password) => (await User.UserLogin(new UserLoginPara { UserName = name, Password = password }, false)).Item1;
 

@@ -399,7 +399,7 @@ namespace ValdaTor.ViewModels
                 {
                     // The phone number is kept encrypted in the local user table, the same way the
                     // token and key are decrypted in ActivateHomeView.
-                    user.UserMobile = QuaroDor.Common.EncryptString(EncryptionMensuration.User, NewMobile, false);
+                    user.UserMobile = QuaroDor.Common.EncryptString(EncryptionType.User, NewMobile, false);
                     await AppDBContext.Instance.UpdateEntity(user);
                 }
                 // Clears the entered mobile, password and code and stops the countdown, so the
@@ -1355,8 +1355,8 @@ namespace ValdaTor.ViewModels
                 AppConfigDataInfo.UserHeadImage = user.UserHeadImage;
                 // The token and key are stored encrypted and are decrypted into memory before the
                 // service layer is configured with them.
-                AppConfigDataInfo.DataToken = QuaroDor.Common.DecryptString(EncryptionMensuration.User, user.UserToken, false);
-                AppConfigDataInfo.DataDecryptKey = QuaroDor.Common.DecryptString(EncryptionMensuration.User, user.UserKey, false);
+                AppConfigDataInfo.DataToken = QuaroDor.Common.DecryptString(EncryptionType.User, user.UserToken, false);
+                AppConfigDataInfo.DataDecryptKey = QuaroDor.Common.DecryptString(EncryptionType.User, user.UserKey, false);
                 //3、设置服务层请求参数
                 UserService.ServiceInstance.SetRequestCorrelationParamter(AppConfigDataInfo.UserId, AppConfigDataInfo.DataDecryptKey, AppConfigDataInfo.DataToken);
                 await Task.Delay(100);

@@ -153,7 +153,7 @@ namespace ValdaTor.ViewModels
                     {
                         // The number is stored encrypted in the local table, matching the
                         // decryption used when the personal center loads it.
-                        userInfo.UserMobile = QuaroDor.Common.EncryptString(EncryptionMensuration.User, this.NewMobile, false);
+                        userInfo.UserMobile = QuaroDor.Common.EncryptString(EncryptionType.User, this.NewMobile, false);
                         await AppDBContext.Instance.UpdateEntity(userInfo);
                         // The plain new number is published, so the personal center shows it
                         // unmasked until the page is next loaded.

@@ -472,7 +472,7 @@ namespace ValdaTor.ViewModels
                 this.UserNickName = data.UserName;
                 // The stored number is decrypted and then masked with the arguments 3 and 7; an
                 // empty value shows the unbound text that the phone page checks for.
-                this.UserMobile = string.IsNullOrEmpty(data.UserMobile) ? "未绑定" : QuaroDor.Common.DecryptString(EncryptionMensuration.User, data.UserMobile, false).PhoneNumberEncipher(3, 7);
+                this.UserMobile = string.IsNullOrEmpty(data.UserMobile) ? "未绑定" : QuaroDor.Common.DecryptString(EncryptionType.User, data.UserMobile, false).PhoneNumberEncipher(3, 7);
                 this.UserIsVIPText = AppConfigDataInfo.UserIsVIP ? "VIP会员" : "普通会员";
                 this.SetStudyLevel();
             }
