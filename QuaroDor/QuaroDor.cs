@@ -285,7 +285,7 @@ namespace QuaroDor.ReviewInfo
             {
 
                 // A fixed 64-byte buffer passed to the engine along with the request.
-                byte[] userData = new byte[64];
+                byte[] recordId = new byte[64];
                 string coreType = "";
 
                 // An rType outside these four cases leaves coreType empty and the request is still
@@ -323,7 +323,7 @@ namespace QuaroDor.ReviewInfo
                         CoreType = coreType,
                         RefText = text
                     }
-                }), userData, path);
+                }), recordId, path);
             }
             catch (Exception)
             {
